@@ -36,7 +36,7 @@ namespace CuttingDesigner
 			{
 				// The bar is split into 5-step slices, one per completed generator stage, each
 				// stage's 0-100 mapped to 0-5; e.g. stage 2 at 60% gives 2*5 + 3 = 13.
-				int percent = (int) (currentStep*5 + ea.ProgressPercent / 20.0);
+				int percent = (int) (currentStep*5 + ea.ProgressValue / 20.0);
 				if (percent > progressStep)
 				{
 					// Emits the missing steps one by one, so the external bar advances exactly
@@ -49,7 +49,7 @@ namespace CuttingDesigner
 				}
 				// A stage is counted finished only when an event reports exactly 100; a stage that
 				// never reports 100 keeps later stages in the same slice.
-				if (ea.ProgressPercent == 100) currentStep++;
+				if (ea.ProgressValue == 100) currentStep++;
 			}
 		}
 

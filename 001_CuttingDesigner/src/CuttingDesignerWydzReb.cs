@@ -32,7 +32,7 @@ namespace CuttingDesigner
 			{
 				// Maps the generator's percentage straight to bar steps; steps are emitted only
 				// when it rises, so repeated or falling values add nothing.
-				int percent = (int) ea.ProgressPercent;
+				int percent = (int) ea.ProgressValue;
 				if (percent > progressStep)
 				{
 					while (progressStep < percent)

@@ -1,0 +1,9 @@
+namespace TalvaVo.ShpLib
+{
+    /// <summary>
+    /// Kształt pliku shape (SHPObject).
+    /// </summary>
+    public interface ISHPObject
+    {
+    }
+}
