@@ -438,7 +438,7 @@ namespace TalvaVo.TML
             IntPtr ptr = TMLVectorLayerBaseGetEditableShape(LayerPtr);
 
             if (ptr == IntPtr.Zero)
-                throw new TMLException(TMLDll.WRONG_RESULT_EXCEPTION_MESSAGE);
+                return null; // no shape is being edited; the edit tools test for null
 
             return TMLGGeometry.FromPointer(ptr, false); // don't auto-destroy it because it's the editable geometry of the layer
         }

@@ -20,7 +20,11 @@ namespace TalvaVo.TML
 		//! For 2D space
 		Line = 3,
 		//! For 2D space
-		Polygon = 5
+		Polygon = 5,
+		// Spellings used by callers.
+		geomtPoint = Point,
+		geomtPolygon = Polygon,
+		Multipolyline = Line
 	}
 
 	/// <summary>
@@ -31,7 +35,9 @@ namespace TalvaVo.TML
 		//! The degress.
 		Degrees = 0,
 		//! The meters.
-		Meters = 1
+		Meters = 1,
+		//! Units not set.
+		Unknown = -1
 	}
 
 	/// <summary>
@@ -53,7 +59,8 @@ namespace TalvaVo.TML
 	public enum TMLLayerType
 	{
 		VectorLayer = 0,
-		ImageLayer = 1
+		ImageLayer = 1,
+		Vector = VectorLayer
 	}
 
 	/// <summary>
@@ -76,7 +83,10 @@ namespace TalvaVo.TML
 		/// </summary>
 		None = 0,
 		EditShape = 1,
-		AddNewShape = 2
+		AddNewShape = 2,
+		// Spellings used by callers.
+		NoEdition = None,
+		editModeView = None
 	}
 
 	/// <summary>
@@ -108,7 +118,16 @@ namespace TalvaVo.TML
 		//! Rectangle point symbol.
 		Rectangle = 2,
 		//! No symbol.
-		None = 3
+		None = 3,
+		//! Slash point symbol.
+		Slash = 4,
+		//! Star point symbol.
+		psStar = 5,
+		// Spellings used by callers.
+		PointStyleNoPoint = None,
+		Round = Circle,
+		psEllipse = Circle,
+		psRectangle = Rectangle
 	}
 
 	/// <summary>
@@ -121,7 +140,16 @@ namespace TalvaVo.TML
 		//! Solid line symbol.
 		Solid = 0,
 		//! Dashed line symbol.
-		Dash = 1
+		Dash = 1,
+		//! Dotted line symbol.
+		Dot = 2,
+		// Spellings used by callers.
+		LineStyleSolid = Solid,
+		lsSolid = Solid,
+		LineStyleDash = Dash,
+		NoLine = Null,
+		lsNull = Null,
+		lsDotted = Dot
 	}
 
 	/// <summary>
@@ -132,7 +160,12 @@ namespace TalvaVo.TML
 		//! No fill symbol.
 		Transparent = -1,
 		//! Solid fill symbol.
-		Solid = 0
+		Solid = 0,
+		//! Diagonal hatch fill symbol.
+		PatternDiagonal = 1,
+		// Spellings used by callers.
+		NoFill = Transparent,
+		fsSolid = Solid
 	}
 
 	/// <summary>
@@ -149,7 +182,15 @@ namespace TalvaVo.TML
 		//! The symbol is one character from a Ttf font
 		Font = 3,
 		//! The symbol is one image
-		Icon = 4
+		Icon = 4,
+		// Spellings used by callers.
+		smbtPolygon = Polygon,
+		tsPolygon = Polygon,
+		Fill = Polygon,
+		smbtLine = Line,
+		tsLine = Line,
+		tsPoint = Point,
+		tsFont = Font
 	}
 
 	/// <summary>
@@ -162,7 +203,8 @@ namespace TalvaVo.TML
 		//! The arrow line endings type.
 		Arrow = 1,
 		//! The circle line endings type.
-		Circle = 2
+		Circle = 2,
+		EndingArrow = Arrow
 	}
 
 	/// <summary>
@@ -183,7 +225,9 @@ namespace TalvaVo.TML
 		// Integer type
 		Integer = 14,
 		// Boolean type
-		Boolean = 15
+		Boolean = 15,
+		// Character type (not given by DBF fields)
+		Character = 16
 	}
 
 	/// <summary>
