@@ -9,8 +9,6 @@ namespace TalvaVo.LayerGenerator
     using TalvaVo.Events;
     using TalvaVo.ShpLib;
 
-    using DerLayer = TalvaVo.PolygonClipper.Delegates;
-
     #endregion
 
     /// <summary>

@@ -125,14 +125,12 @@ namespace TalvaVo.LayerGenerator
 		}
 		/// <summary>
 		/// Held in a field so the delegate given to native code stays reachable during the call.
-		/// The constructor subscribes once; CutBlocksFinal adds and removes one more subscription
-		/// around each native call.
+		/// CutBlocksFinal adds and removes the one subscription around each native call.
 		/// </summary>
 		private event DerLayer.ProgressCallbackDelegate callback;
 		public PolygonLayerOther4()
 		{
 			progress = new ProgressChangeEventArgs(100);
-			callback += new DerLayer.ProgressCallbackDelegate(ProgressCallbackHandler);
 		}
 		/// <summary>
 		/// Forwards the native progress percent as a LayerCreateProgressChange event with the

@@ -74,7 +74,6 @@ namespace TalvaVo.LayerGenerator
 		public PolygonLayerOther5() 
 		{
 			progress = new ProgressChangeEventArgs(100);
-			this.callback += new DerLayer.ProgressCallbackDelegate(ProgressCallbackHandler);
 		}
 		
 		/// <summary>

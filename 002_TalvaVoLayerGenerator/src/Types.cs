@@ -77,15 +77,6 @@ namespace TalvaVo.LayerGenerator
 
     #region Structs
     /// <summary>
-    /// Point with double coordinates.
-    /// </summary>
-    public struct PointX
-    {
-        public double x;
-        public double y;
-    }
-
-    /// <summary>
     /// Same layout as PointX, but holds a direction or difference, not a position.
     /// </summary>
     public struct VectorX
