@@ -50,6 +50,8 @@ GET(TMLPointSymbolGetPointSize, TSymbol, K_SYMBOL, pointSize)
 GET(TMLPointSymbolGetPointStyle, TSymbol, K_SYMBOL, pointStyle)
 SET(TMLPointSymbolSetPointSize, TSymbol, K_SYMBOL, pointSize)
 SET(TMLPointSymbolSetPointStyle, TSymbol, K_SYMBOL, pointStyle)
+GET(TMLLineSymbolGetLineEndingType, TSymbol, K_SYMBOL, endType)
+GET(TMLLineSymbolGetLineEndingSize, TSymbol, K_SYMBOL, endSize)
 GET(TMLFontSymbolGetFontAngle, TSymbol, K_SYMBOL, fontAngle)
 GET(TMLFontSymbolGetFontBold, TSymbol, K_SYMBOL, fontBold)
 GET(TMLFontSymbolGetFontColor, TSymbol, K_SYMBOL, fontColor)
@@ -110,6 +112,21 @@ SET(TMLLabelRendererSetFontColor, TLabel, K_LABEL, color)
 SET(TMLLabelRendererSetFontItalic, TLabel, K_LABEL, italic)
 SET(TMLLabelRendererSetFontSize, TLabel, K_LABEL, fontSize)
 SET(TMLLabelRendererSetShowLabel, TLabel, K_LABEL, show)
+SET(TMLLabelRendererSetFontUnderline, TLabel, K_LABEL, underline)
+
+#define GETD(fn, f) EXPORT int fn(void *h, double *v) { LOCK; TLabel *o = live(h, K_LABEL); if (!o) return 1; *v = o->f; return 0; }
+GETD(TMLLabelRendererGetRefScale, refScale)
+GETD(TMLLabelRendererGetMinScale, minScale)
+GETD(TMLLabelRendererGetMaxScale, maxScale)
+
+EXPORT int TMLLabelRendererSetMinMaxScale(void *h, double mn, double mx)
+{
+    LOCK;
+    TLabel *lr = live(h, K_LABEL);
+    if (!lr) return 1;
+    lr->minScale = mn; lr->maxScale = mx;
+    return 0;
+}
 
 EXPORT int TMLLabelRendererSetRefScale(void *h, double v)
 {

@@ -51,7 +51,7 @@ typedef struct TLabel {
     TObj o;
     u16 *field, *fontName, *name;
     int fontSize, bold, italic, underline, color, show;
-    double refScale;
+    double refScale, minScale, maxScale;
 } TLabel;
 
 typedef struct TField {
