@@ -167,7 +167,7 @@ namespace TalvaVo.MapLegend.Control
                         case MapLegendSymbolType.LineSymbol:
                             index = RENDERER_COLLAPSED_IMAGE;
                             break;
-                        case MapLegendSymbolType.PolygonSymbol:
+                        case MapLegendSymbolType.FillSymbol:
                             index = RENDERER_EXPANDED_IMAGE;
                             break;
                         default:

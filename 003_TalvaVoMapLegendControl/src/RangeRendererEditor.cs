@@ -548,7 +548,7 @@ namespace TalvaVo.MapLegend.Control
 
                     // Both branches compute the same increment. Only the label format differs, and
                     // short fields are shown rounded to whole numbers.
-                    if (field.FieldType == MapLegendFieldType.Short)
+                    if (field.FieldType == MapLegendFieldType.Integer)
                     {
 
                         formatStr = "0";

@@ -60,13 +60,13 @@ namespace TalvaVo.MapLegend.Control
 		{
 			switch (symbol.SymbolType)
 			{
-				case MapLegendSymbolType.POINT:
+				case MapLegendSymbolType.PointSymbol:
 					DrawPointSymbol(gfx, (PointSymbol)symbol);
 					break;
-				case MapLegendSymbolType.LINE:
+				case MapLegendSymbolType.LineSymbol:
 					DrawLineSymbol(gfx, (LineSymbol)symbol);
 					break;
-				case MapLegendSymbolType.FILL:
+				case MapLegendSymbolType.FillSymbol:
 					DrawFillSymbol(gfx, (FillSymbol)symbol);
 					break;
 				default:
@@ -251,11 +251,11 @@ namespace TalvaVo.MapLegend.Control
 			{
 				switch ((PointSymbolStyle)symbol.Style)
 				{
-						case PointSymbolStyle.CIRCLE:
+						case PointSymbolStyle.CirclePoint:
 							gfx.FillEllipse(singleBrush,ellipseRectVar);
 							gfx.DrawEllipse(pen,ellipseRectVar);
 							break;
-						case PointSymbolStyle.CROSS:
+						case PointSymbolStyle.CrossPoint:
 							// Cross lines use the symbol colour instead of the black outline, so
 							// the black pen is replaced; the finally block disposes the
 							// replacement.
@@ -264,15 +264,15 @@ namespace TalvaVo.MapLegend.Control
 							gfx.DrawLine(pen,crossHPointTabVar[0],crossHPointTabVar[1]);
 							gfx.DrawLine(pen,crossVPointTabVar[0],crossVPointTabVar[1]);
 							break;
-						case PointSymbolStyle.SQUARE:
+						case PointSymbolStyle.SquarePoint:
 							gfx.FillRectangle(singleBrush,squareRectVar);
 							gfx.DrawRectangle(pen,squareRectVar);
 							break;
-						case PointSymbolStyle.TRIANGLE:
+						case PointSymbolStyle.TrianglePoint:
 							gfx.FillPolygon(singleBrush,trianglePointTabVar);
 							gfx.DrawPolygon(pen,trianglePointTabVar);
 							break;
-						case PointSymbolStyle.TRUETYPE:
+						case PointSymbolStyle.TrueTypePoint:
 							// Font size is half the smaller cell side, e.g. 16 for a 32x32 cell,
 							// and the font is not disposed.
 							Font truetypeFont = new Font(symbol.Font.Name, minSizeVar / 2);

@@ -25,6 +25,7 @@ namespace TalvaVo.MapLegend.Core
         /// <summary>
         /// Indicates a dash dot dot line style.
         /// </summary>
-        DashDotDotLine
+        DashDotDotLine,
+        Solid = SolidLine, Dotted = DotLine
     }
 }

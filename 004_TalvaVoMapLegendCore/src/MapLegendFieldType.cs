@@ -27,6 +27,7 @@ namespace TalvaVo.MapLegend.Core
         /// <summary>
         /// Indicates the Date type.
         /// </summary>
-        Date
+        Date,
+        Float = Double
     }
 }

@@ -13,6 +13,7 @@ namespace TalvaVo.MapLegend.Core
         /// <summary>
         /// Indicates the vector map layer type.
         /// </summary>
-        VectorLayer = 1
+        VectorLayer = 1,
+        Vector = VectorLayer
     }
 }

@@ -25,6 +25,9 @@ namespace TalvaVo.MapLegend.Core
         /// <summary>
         /// Indicates the scale renderer.
         /// </summary>
-        ScaleRenderer = 4
+        ScaleRenderer = 4,
+        Label = LabelRenderer, Value = ValueRenderer, Range = RangeRenderer, Select = SelectRenderer, Scale = ScaleRenderer,
+        BasicLayerRenderer = 5, BasicRenderer = 6, ChartRenderer = 7, UniqueValueRenderer = 8,
+        SimpleMapLegendRenderer = 9, SingleValueRenderer = 10, TransparentDataMapLegendRenderer = 11, UniqueValuesRenderer = 12
     }
 }

@@ -17,6 +17,7 @@ namespace TalvaVo.MapLegend.Core
         /// <summary>
         /// Indicates the symbol is a fill symbol.
         /// </summary>
-        FillSymbol = 2
+        FillSymbol = 2,
+        Point = PointSymbol, Line = LineSymbol, Fill = FillSymbol
     }
 }

@@ -25,6 +25,8 @@ namespace TalvaVo.MapLegend.Core
         /// <summary>
         /// Indicates the TrueType point style.
         /// </summary>
-        TrueTypePoint = 4
+        TrueTypePoint = 4,
+        Circle = CirclePoint, Square = SquarePoint, Character = TrueTypePoint,
+        Star = 5
     }
 }

@@ -17,7 +17,8 @@ namespace TalvaVo.MapLegend.Core
 		DiagonalCrossFill = 7,
 		LightGrayFill = 8,
 		GrayFill = 9,
-		DarkGrayFill = 10
+		DarkGrayFill = 10,
+		Transparent = TransparentFill
 	}
     public class RangeRendererNode
     {

@@ -133,11 +133,11 @@ namespace TalvaVo.TML.MapLegendProvider
         {
             switch (field.FieldType)
             {
-                case TMLFieldType.TDateTime:
+                case TMLFieldType.Date:
                     return MapLegendFieldType.Date;
-                case TMLFieldType.TString:
+                case TMLFieldType.String:
                     return MapLegendFieldType.String;
-                case TMLFieldType.TNumber:
+                case TMLFieldType.Double:
                     // Only DBF numeric fields are narrowed. Those with no decimals and at most 9
                     // digits fit an Int32 and become Integer. Anything wider or fractional becomes
                     // String, so the value is not truncated. For example, length 9 with 0 decimals
@@ -165,12 +165,12 @@ namespace TalvaVo.TML.MapLegendProvider
         {
             switch (geometryType)
             {
-                case TMLGGeometryType.stPoint:
-                    return MapLegendShapeType.Point;
-                case TMLGGeometryType.stLine:
-                    return MapLegendShapeType.Line;
-                case TMLGGeometryType.stPolygon:
-                    return MapLegendShapeType.Polygon;
+                case TMLGGeometryType.Point:
+                    return MapLegendShapeType.PointShape;
+                case TMLGGeometryType.Line:
+                    return MapLegendShapeType.LineShape;
+                case TMLGGeometryType.Polygon:
+                    return MapLegendShapeType.PolygonShape;
                 default:
                     throw new ArgumentException("An unexpected type of shape!");
             }
@@ -356,7 +356,7 @@ namespace TalvaVo.TML.MapLegendProvider
             TMLVectorRenderer vectRend = tmlLayer.GetVectorRenderer();
             // At most one of the range and unique branches runs, because a layer has a single
             // vector renderer type. Any other renderer type adds no thematic renderer.
-            if (vectRend.GetRendererType() == TMLRendererType.rtRange)
+            if (vectRend.GetRendererType() == TMLRendererType.Range)
             {
                 TMLVectorRangeRenderer range = vectRend as TMLVectorRangeRenderer;
                 fieldIndex = tmlLayer.FindFieldIndex(range.GetFieldName());
@@ -374,7 +374,7 @@ namespace TalvaVo.TML.MapLegendProvider
                     ToRangeRenderer(rend, fieldIndex, range);
                 }
             }
-            else if (vectRend.GetRendererType() == TMLRendererType.rtUnique)
+            else if (vectRend.GetRendererType() == TMLRendererType.Unique)
             {
                 TMLVectorUniqueRenderer unique = vectRend as TMLVectorUniqueRenderer;
                 // Unlike the range branch, the field index is not checked here, so a value
@@ -461,7 +461,7 @@ namespace TalvaVo.TML.MapLegendProvider
             fillSymbol.Size = (short)srcSymbol.LineWidth;
             // Only a solid fill counts as opaque. Every other fill style becomes Transparent in
             // the legend.
-            fillSymbol.Style = srcSymbol.FillStyle == TMLSymbolFillStyle.fsSolid ? (short)FillSymbolStyle.Opaque : (short)FillSymbolStyle.Transparent;
+            fillSymbol.Style = srcSymbol.FillStyle == TMLSymbolFillStyle.fsSolid ? (short)FillSymbolStyle.SolidFill : (short)FillSymbolStyle.Transparent;
             // This value is a special one - it cannot be changed from Legend;
             fillSymbol.BitmapBrush = srcSymbol.BitmapBrush;
             return fillSymbol;
@@ -635,7 +635,7 @@ namespace TalvaVo.TML.MapLegendProvider
             polygonSymbol.FillColor = srcSymbol.Color;
             // Only Transparent maps to no fill. Every other legend style is written as a solid
             // fill.
-            polygonSymbol.FillStyle = srcSymbol.Style == (short)FillSymbolStyle.Transparent ? TMLSymbolFillStyle.fsNull : TMLSymbolFillStyle.fsSolid;
+            polygonSymbol.FillStyle = srcSymbol.Style == (short)FillSymbolStyle.Transparent ? TMLSymbolFillStyle.Transparent : TMLSymbolFillStyle.fsSolid;
         }
     }
 }

@@ -97,8 +97,8 @@ public class TMLMapLegendService : IDisposable
       // again before throwing, so the map never holds a layer the legend lacks.
       switch (shapeType)
       {
-    case TMLGGeometryType.gctNone:
-    case TMLGGeometryType.gctCollection:
+    case TMLGGeometryType.Null:
+    case TMLGGeometryType.Unsupported:
         this.mapView.Map.RemoveVectorLayer(layerIndex);
         throw new TMLException(string.Format("Nieobsługiwany typ geometri w warstwie '{0}'!", layerName));
       }

@@ -1,7 +1,5 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using TalvaVo.TML.Geometry;
-using TalvaVo.TML.VectorLayer;
 
 namespace TalvaVo.TML.Windows
 {

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Media;
 
-using TalvaVo.TML.Geometry;
-using TalvaVo.TML.VectorLayer;
 
 namespace TalvaVo.TML.Windows
 {
@@ -155,7 +153,7 @@ namespace TalvaVo.TML.Windows
 				return;
 
 			//jeśli warstwa nie jest warstwą poligonową to zakończ
-			if (activeLayer.GetShapeType() != TMLGGeometryType.gtPolygon)
+			if (activeLayer.GetShapeType() != TMLGGeometryType.Polygon)
 				return;
 
 			//jeśli jest wybrana warstwa wektorowa, która ma narzędznie do edycji kształtu to rozpocznij edycję
@@ -384,7 +382,7 @@ namespace TalvaVo.TML.Windows
 						TMLVectorLayerBase activeLayer = this.mapView.Map.GetActiveLayer();
 						// In topology mode the layer is told about the move first, then the
 						// general vertex update below still runs.
-						if (activeLayer != null && activeLayer.GetEditMode() == TMLVectorLayerEditMode.editModeEdit)
+						if (activeLayer != null && activeLayer.GetEditMode() == TMLVectorLayerEditMode.EditShape)
 						{
 							//pobierz punkt końcowy
 							TMLPoint newPoint = this.mapView.Map.ScreenToRealPoint(mouseUp.X, mouseUp.Y);

@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using TalvaVo.TML.Geometry;
-using TalvaVo.TML.VectorLayer;
 
 namespace TalvaVo.TML.Windows
 {

@@ -18,7 +18,7 @@ namespace TalvaVo.TML.Windows
             // measurement layer.
             map = new TMLMap();
             map.Initialize(20, 20);
-            memLayer = map.AddVectorLayerMemory(TMLGGeometryType.PolygonSelectLayerMeasure);
+            memLayer = map.AddVectorLayerMemory(TMLGGeometryType.Polygon);
             // The single shape is reused for every point added while measuring.
             shape = memLayer.AddNewShape();
         }

@@ -157,7 +157,7 @@ namespace TalvaVo.TML.Windows
 				else {
 					// The drop-down menu is detached when there is nothing to step to, so its
 					// arrow offers no list of stale steps.
-					toPrevExtentToolBarButton.DropDownMenu = null;
+					toPrevExtentToolBarButton.DropDownMenu = new ContextMenu(); // Mono nie przyjmuje null; puste menu nie ma kroków
 				}
 
 				// Next extents:
@@ -174,7 +174,7 @@ namespace TalvaVo.TML.Windows
 					toNextExtentToolBarButton.DropDownMenu = toNextExtentContextMenu;
 				}
 				else {
-					toNextExtentToolBarButton.DropDownMenu = null;
+					toNextExtentToolBarButton.DropDownMenu = new ContextMenu(); // Mono nie przyjmuje null
 				}
 			}
 		}

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using TalvaVo.TML.Windows.Forms;
-using TalvaVo.TML.Util;
 
 namespace TalvaVo.TML.Windows.Forms
 {
@@ -200,7 +199,7 @@ namespace TalvaVo.TML.Windows.Forms
                 TMLFieldType ft = this.vectorLayer.GetField(i).FieldType;
                 switch (ft)
                 {
-                  case TMLFieldType.Char:
+                  case TMLFieldType.String:
                     attributesListView.Items[i].SubItems[1].Text = vectorLayer.ReadStringAttribute(recordIndex, i);
                     break;
                   case TMLFieldType.Integer:
