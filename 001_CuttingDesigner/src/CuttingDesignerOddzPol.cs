@@ -9,11 +9,8 @@ namespace CuttingDesigner
 	using TalvaVo.Logging;
 	using System.Windows.Forms;
 	using System.IO;
-	using TalvaVo.Utils;
-	using TalvaVo.Drawing;
 	using System.Drawing.Imaging;
 	using TalvaVo.MapLegend.Core;
-	using TalvaVo.Windows.Misc;
 
 	/// <summary>
 	/// Wizard step that builds the compartment-group layer (ost_pol) from compartments; it has no

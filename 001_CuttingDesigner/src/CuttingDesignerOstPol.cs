@@ -10,11 +10,8 @@ namespace CuttingDesigner
 	using TalvaVo.Logging;
 	using System.Windows.Forms;
 	using System.IO;
-	using TalvaVo.Utils;
-	using TalvaVo.Drawing;
 	using System.Drawing.Imaging;
 	using TalvaVo.MapLegend.Core;
-	using TalvaVo.Windows.Misc;
 
 	/// <summary>
 	/// Wizard step that builds cutting-direction lines (ost_lin) from the compartment-group and
@@ -160,14 +157,13 @@ namespace CuttingDesigner
 
 						#region Przeniesienie kierunków cięć do właściwej warstwy
 
-						// Only this name is derived; no file is created under it here.
 						string tmpKierCiec = Path.GetTempFileName().Replace(".tmp", ".shp");
 						//... take rest of objects by attributes ...
-						CopyObjectToLayerByAttributes(tmpOutputLayerOstLin, outputLayerOstLin, Path.GetTempFileName(), "NR_OST", nrOstList, GISShapeLib.MakeFieldType.Integer);
-						// Both temporary paths are returned as derived layers, not
-						// outputLayerOstLin itself.
-						derivedLayers.Add(tmpKierCiec);
-						derivedLayers.Add(tmpOutputLayerOstLin);
+						CopyObjectToLayerByAttributes(tmpOutputLayerOstLin, outputLayerOstLin, tmpKierCiec, "NR_OST", nrOstList, GISShapeLib.MakeFieldType.Integer);
+						// The merged lines replace the output layer, which leaves the map first.
+						RemoveMapLayer("ost_lin.shp");
+						CopyLayer(tmpKierCiec, outputLayerOstLin);
+						derivedLayers.Add(outputLayerOstLin);
 
 						#endregion
 					}

@@ -10,11 +10,8 @@ namespace CuttingDesigner
 	using TalvaVo.Logging;
 	using System.Windows.Forms;
 	using System.IO;
-	using TalvaVo.Utils;
-	using TalvaVo.Drawing;
 	using System.Drawing.Imaging;
 	using TalvaVo.MapLegend.Core;
-	using TalvaVo.Windows.Misc;
 	using System.Data;
 	using CuttingDesigner.Misc;
 

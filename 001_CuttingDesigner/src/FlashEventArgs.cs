@@ -1,5 +1,4 @@
 using TalvaVo.TML;
-using TalvaVo.ShpLib.ShpFiles;
 
 namespace CuttingDesigner
 {

@@ -145,6 +145,14 @@ namespace CuttingDesigner
             get { return basePathTextBox.Text; }
         }
 
+        /// <summary>
+        /// Sekcja konfiguracji otwarta przy logowaniu; okno główne zapisuje w niej listy warstw obrębów.
+        /// </summary>
+        public ConfigurationSection ConfigSection
+        {
+            get { return configSection; }
+        }
+
         private void cancelButton_Click(object sender, System.EventArgs e)
         {
             this.DialogResult = DialogResult.Cancel;

@@ -18,26 +18,11 @@ using TalvaVo.TML.MapLegendProvider;
 using TalvaVo.TML.Windows;
 using CuttingDesigner.Controls;
 using CuttingDesigner.Misc;
-using CuttingDesigner.Cidgeomlib;
 using CuttingDesigner.Forms;
 using TalvaVo.MapLegend.Control;
 
 namespace CuttingDesigner
 {
-    /// <summary>
-    /// Delegaty wywołań zwrotnych
-    /// </summary>
-    public delegate void AddLayerCompletedDelegate(string msg, string[] paths, bool forcePasZrebQuestion);
-    /// <summary>
-    /// These callback signatures carry worker-thread results to the UI thread through
-    /// Control.Invoke.
-    /// </summary>
-    public delegate void WriteCueEndDelegate(string msg, int zup, int iiia, int zloz);
-    public delegate void UpdateProgressBarDelegate(object sender, CuttingDesignerProgressEventArgs e);
-    public delegate void EtatEndDelegate(string errMsg, int counter);
-    public delegate void EtatAllEndDelegate(string errMsg, int oblig, int firsts, int gz);
-
-
     /// <summary>
     /// Klasa obsługuje główne okno Kreatora Cięć. Korzysta głównie z kontrolek bibliotek TML i MapLegend,
     /// dodatkowo używa kontrolek EtatControler i CuttingDesignerControler.    
@@ -61,7 +46,7 @@ namespace CuttingDesigner
         private TMLMapExtentExplorer tmlMapExtentExplorer;
         private TMLLayerInfoViewer tmlLayerInfoViewer;
         private System.Windows.Forms.ToolStripMenuItem removeLayerStripMenuItem;
-        private TalvaVo.Farmer.Tml.MapViewToolBar mapViewToolBar1;
+        private TMLMapViewToolBar mapViewToolBar1;
         private System.Windows.Forms.ToolStripMenuItem closeToolStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator toolStripMenuItem1;
         private System.Windows.Forms.ToolStripMenuItem moveUpLayerToolStripMenuItem;
@@ -183,6 +168,9 @@ namespace CuttingDesigner
             InitializeComponent();
             tmlMapExtentExplorer.MapView = tmlMapView;
             tmlLayerInfoViewer.MapView = tmlMapView;            
+            tmlMapView.Initialize();
+            mapLegendService = new TMLMapLegendService(tmlMapView, mapLegend, TMLLayerType.Vector);
+            editGeoUndo = new EditGeoUndo();
         }
 
         /// <summary>
@@ -277,7 +265,7 @@ namespace CuttingDesigner
             this.tmlMapExtentExplorer = new TMLMapExtentExplorer(this.components);
             this.timerFlash = new System.Windows.Forms.Timer(this.components);
             this.cuttingDesignerControler = new CuttingDesignerControler();
-            this.mapViewToolBar1 = new TalvaVo.Farmer.Tml.MapViewToolBar();
+            this.mapViewToolBar1 = new TMLMapViewToolBar();
             this.mainMenuStrip.SuspendLayout();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();
@@ -795,7 +783,7 @@ namespace CuttingDesigner
             this.tmlMapView.MapImageResolutionInDpi = 72F;
             this.tmlMapView.MapUnits = TMLMapUnits.Meters;
             this.tmlMapView.Name = "tmlMapView";
-            this.tmlMapView.ScaleBarDrawMode = TMLScaleBarDrawMode.BottomRight;
+            this.tmlMapView.ScaleBarDrawMode = TMLScaleBarDrawMode.RightBottom;
             this.tmlMapView.Size = new System.Drawing.Size(699, 284);
             this.tmlMapView.TabIndex = 1;
             this.tmlMapView.TrackingPenColor = System.Drawing.Color.Black;
@@ -933,6 +921,14 @@ namespace CuttingDesigner
         #endregion
 
         #region Właściwości
+
+        /// <summary>
+        /// Sekcja konfiguracji z listami warstw otwartych w obrębach (z okna logowania).
+        /// </summary>
+        public ConfigurationSection ConfigSection
+        {
+            set { configSection = value; }
+        }
 
         /// <summary>
         /// Określa obiekt do komunikacji z bazą SQL (ma być zdefiniowany właściwy typ

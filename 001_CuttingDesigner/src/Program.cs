@@ -2,11 +2,9 @@ using System;
 using System.Windows.Forms;
 using TalvaVo.Configuration;
 using System.IO;
-using TalvaVo.TML.Caches;
 using TalvaVo.Logging;
 using System.Threading;
 using System.Resources;
-using TalvaVo.ShpLib.ShpFiles;
 using TalvaVo.TML;
 
 namespace CuttingDesigner
@@ -55,6 +53,7 @@ namespace CuttingDesigner
                     {
                         MainForm mainForm = new MainForm();
                         mainForm.BaseManager = form.DBManager;
+                        mainForm.ConfigSection = form.ConfigSection;
                         // The database name from the login dialog is appended to the window title.
                         mainForm.Text += "  [" + form.DataBaseName + "]";
                         Application.Run(mainForm);

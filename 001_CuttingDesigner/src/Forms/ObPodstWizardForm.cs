@@ -197,7 +197,7 @@ namespace CuttingDesigner.Forms
 		    // 
 		    // odPktFileTextBox
 		    // 
-		    this.odPktFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SaveFile;
+		    this.odPktFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SAVE;
 		    this.odPktFileTextBox.Filter = "*.shp|*.shp";
 		    this.odPktFileTextBox.Location = new System.Drawing.Point(123, 97);
 		    this.odPktFileTextBox.Name = "odPktFileTextBox";
@@ -206,7 +206,7 @@ namespace CuttingDesigner.Forms
 		    // 
 		    // owPktFileTextBox
 		    // 
-		    this.owPktFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SaveFile;
+		    this.owPktFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SAVE;
 		    this.owPktFileTextBox.Filter = "*.shp|*.shp";
 		    this.owPktFileTextBox.Location = new System.Drawing.Point(123, 71);
 		    this.owPktFileTextBox.Name = "owPktFileTextBox";
@@ -215,7 +215,7 @@ namespace CuttingDesigner.Forms
 		    // 
 		    // oddzPolFileTextBox
 		    // 
-		    this.oddzPolFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SaveFile;
+		    this.oddzPolFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SAVE;
 		    this.oddzPolFileTextBox.Filter = "*.shp|*.shp";
 		    this.oddzPolFileTextBox.Location = new System.Drawing.Point(123, 43);
 		    this.oddzPolFileTextBox.Name = "oddzPolFileTextBox";
@@ -224,7 +224,7 @@ namespace CuttingDesigner.Forms
 		    // 
 		    // wydzPolFileTextBox
 		    // 
-		    this.wydzPolFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SaveFile;
+		    this.wydzPolFileTextBox.FileMode = TalvaVo.Windows.Controls.FileTextBox.FileModeEnum.SAVE;
 		    this.wydzPolFileTextBox.Filter = "*.shp|*.shp";
 		    this.wydzPolFileTextBox.Location = new System.Drawing.Point(123, 17);
 		    this.wydzPolFileTextBox.Name = "wydzPolFileTextBox";

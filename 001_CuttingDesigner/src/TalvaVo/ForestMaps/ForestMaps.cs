@@ -17,7 +17,7 @@ namespace TalvaVo.ForestMaps
 
     public static void CreateOstLin( TMLVectorLayerShapefile layer, bool bSetScale )
     {
-      if (layer.GetShapeType() == TMLGGeometryType.geomtPolyine)
+      if (layer.GetShapeType() == TMLGGeometryType.Line)
       {
         // The "is_tiny" value picks the symbol: "0" draws a red arrowed line, and "1" draws no
         // line, which hides those features. Other values use the default symbol, which is set to
@@ -73,7 +73,7 @@ namespace TalvaVo.ForestMaps
         vr.SetTransparency(true);
         
         TMLPolygonSymbol sym = (vr.GetDefaultSymbol() as TMLPolygonSymbol);
-        sym.FillStyle=TMLSymbolFillStyle.SolidFill;
+        sym.FillStyle=TMLSymbolFillStyle.Solid;
         sym.FillColor=System.Drawing.Color.FromArgb(255, 255, 0);        
         sym.LineStyle = TMLSymbolLineStyle.LineStyleSolid;
         sym.LineWidth = 4;

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace CuttingDesigner.Forms
+{
+    /// <summary>
+    /// Okno kreatora kierunków cięć (ost_lin): ostępy, oddziały, opcjonalna warstwa linii kierunków
+    /// </summary>
+    public partial class OstPolWizardForm : Form
+    {
+        /// <summary>
+        /// Numer ostępu; -1 - cała warstwa, w przeciwnym razie ścieżki są zablokowane
+        /// </summary>
+        private int nrOst = -1;
+
+        public OstPolWizardForm()
+        {
+            InitializeComponent();
+        }
+
+        public int NrOst
+        {
+            get { return nrOst; }
+            set { nrOst = value; }
+        }
+
+        public string OstPol
+        {
+            get { return ostPolFileTextBox.Text; }
+            set { ostPolFileTextBox.Text = value; }
+        }
+
+        public string OddzPol
+        {
+            get { return oddzPolFileTextBox.Text; }
+            set { oddzPolFileTextBox.Text = value; }
+        }
+
+        /// <summary>
+        /// Warstwa linii, z której powstają kierunki cięć; pusty tekst - generowanie automatyczne
+        /// </summary>
+        public string UseLayer
+        {
+            get { return useLayerCheckBox.Checked ? useLayerFileTextBox.Text.Trim() : ""; }
+        }
+
+        public string OutputLayer
+        {
+            get { return outputLayerFileTextBox.Text; }
+            set { outputLayerFileTextBox.Text = value; }
+        }
+
+        private static void ShowError(string message)
+        {
+            MessageBox.Show(message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+        }
+
+        private static bool CheckInputLayer(string path, string msgText)
+        {
+            if (path.Length == 0)
+            {
+                ShowError("Podaj ścieżkę do " + msgText + "!");
+                return false;
+            }
+            if (!File.Exists(path))
+            {
+                ShowError("Brak " + msgText + "!\nPlik " + path + " nie istnieje!");
+                return false;
+            }
+            return true;
+        }
+
+        private void cancelButton_Click(object sender, EventArgs e)
+        {
+            DialogResult = DialogResult.Cancel;
+            Close();
+        }
+
+        private void okButton_Click(object sender, EventArgs e)
+        {
+            if (!CheckInputLayer(ostPolFileTextBox.Text.Trim(), "warstwy ostępów"))
+                return;
+            if (!CheckInputLayer(oddzPolFileTextBox.Text.Trim(), "warstwy oddziałów"))
+                return;
+            // Warstwa linii jest wymagana tylko przy zaznaczonej opcji
+            if (useLayerCheckBox.Checked && !CheckInputLayer(useLayerFileTextBox.Text.Trim(), "warstwy linii"))
+                return;
+
+            string outputPath = outputLayerFileTextBox.Text.Trim();
+            if (outputPath.Length == 0)
+            {
+                ShowError("Podaj ścieżkę do wynikowej warstwy kierunków cięć!");
+                return;
+            }
+            if (File.Exists(outputPath) &&
+                MessageBox.Show("Plik " + outputPath + " istnieje. Czy nadpisać istniejący plik?", "Pytanie",
+                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+                return;
+
+            DialogResult = DialogResult.OK;
+            Close();
+        }
+
+        private void useLayerCheckBox_CheckedChanged(object sender, EventArgs e)
+        {
+            useLayerFileTextBox.Enabled = useLayerCheckBox.Checked;
+            useLayerLabel.Enabled = useLayerCheckBox.Checked;
+        }
+
+        private void OstPolWizardForm_Load(object sender, EventArgs e)
+        {
+            if (nrOst >= 0)
+            {
+                Text = "Generowanie warstwy kierunków cięć w ostępie nr " + nrOst.ToString();
+                ostPolFileTextBox.Enabled = false;
+                oddzPolFileTextBox.Enabled = false;
+                outputLayerFileTextBox.Enabled = false;
+            }
+        }
+    }
+}
