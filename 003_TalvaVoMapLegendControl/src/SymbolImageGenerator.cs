@@ -108,7 +108,7 @@ namespace TalvaVo.MapLegend.Control
 		{
 			// 24bpp has no alpha channel, so transparency relies on the cleared background colour
 			// being keyed out by the consumer, for example an ImageList's TransparentColor.
-			Bitmap bmp = new Bitmap(imgSizeVar.Width, imgSizeVar.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+			Bitmap bmp = new Bitmap(imgSizeVar.Width, imgSizeVar.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb); // 32 bpp: pod Mono bitmapa 24 bpp nie jest wyświetlana
 			Graphics gfx = Graphics.FromImage(bmp);
 			try
 			{
