@@ -27,6 +27,8 @@ namespace TalvaVo.Logging
         {
             lock (sync)
             {
+                // Plik, którego nie można otworzyć do zapisu, zgłasza wyjątek już tutaj; log zostaje wtedy wyłączony.
+                File.AppendAllText(logFilePath, "", encoding);
                 Logger.logFilePath = logFilePath;
                 logEncoding = encoding;
                 AppDomain.CurrentDomain.ProcessExit += delegate { lock (sync) Flush(); };

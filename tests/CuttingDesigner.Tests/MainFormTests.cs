@@ -34,7 +34,8 @@ public class MainFormTests : IDisposable
         timer.Interval = 100;
         timer.Tick += delegate
         {
-            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            // Odpowiada tylko najwyższe okno modalne (komunikat nad oknem kreatora).
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().Take(1).ToList())
                 if (answer(f))
                     continue;
                 else if (f is ForestDistrictForm)
@@ -89,7 +90,7 @@ public class MainFormTests : IDisposable
             Application.DoEvents();
             System.Threading.Thread.Sleep(25);
         }
-        Assert.True(done(), string.Join("\n", messages));
+        Assert.True(done(), string.Join("\n", messages) + "\nwarstwy: " + string.Join(", ", Layers()));
     }
 
     private void Menu(string name)
