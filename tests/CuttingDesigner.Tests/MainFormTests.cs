@@ -260,4 +260,34 @@ public class MainFormTests : IDisposable
         Menu("oProgramieToolStripMenuItem");
         Assert.Contains(Program.RELEASE_VERSION_ID.ToString(), text);
     }
+
+    [Fact]
+    public void UndoRestoresEditedLayer()
+    {
+        Start();
+        GenerateDerivedLayers();
+        SelectInLegend("wydz_pol.shp");
+        TMLVectorLayerBase layer = Layer("wydz_pol.shp");
+        TMLPoint vertex = layer.GetShape(0).GetPointCoords(0, 0);
+        double xMin, yMin, xMax, yMax;
+        layer.GetShape(0).GetExtent(out xMin, out yMin, out xMax, out yMax);
+        ToolStrip tools = (ToolStrip)form.Controls.Find("cuttingDesignerControler", true)[0].Controls[0];
+        tools.Items["selectButton"].PerformClick();
+        TMLPoint p = Map.RealToScreenPoint((xMin + xMax) / 2, (yMin + yMax) / 2);
+        System.Drawing.Point at = new System.Drawing.Point((int)p.X, (int)p.Y);
+        View.MapTool.MouseDown(at);
+        View.MapTool.MouseUp(at);
+        tools.Items["editPointsButton"].PerformClick();
+        p = Map.RealToScreenPoint(vertex);
+        at = new System.Drawing.Point((int)p.X, (int)p.Y);
+        View.MapTool.MouseDown(at);
+        View.MapTool.MouseMove(new System.Drawing.Point(at.X - 20, at.Y));
+        View.MapTool.MouseUp(new System.Drawing.Point(at.X - 20, at.Y));
+        tools.Items["saveButton"].PerformClick();
+        Assert.NotEqual(vertex.X, Layer("wydz_pol.shp").GetShape(0).GetPointCoords(0, 0).X);
+
+        Menu("edycjaToolStripMenuItem1");
+        Menu("undoToolStripMenuItem1");
+        Assert.Equal(vertex.X, Layer("wydz_pol.shp").GetShape(0).GetPointCoords(0, 0).X, 6);
+    }
 }
