@@ -31,7 +31,6 @@ namespace CuttingDesigner.Controls
         private TMLMapLegendService mapLegendService;
         private EditGeoUndo geoUndo;
         private string layerName = "";
-        private string layerPath = "";
         private int progressStep;
         private string wizardInfo;
 
@@ -222,9 +221,11 @@ namespace CuttingDesigner.Controls
             enableEditButtons(0, name);
         }
 
+        /// <summary>
+        /// Ścieżka aktywnej warstwy; narzędzia paska biorą warstwę wprost z mapy, więc nie jest zapamiętywana.
+        /// </summary>
         public void SetPath(string path)
         {
-            layerPath = path;
         }
 
         /// <summary>

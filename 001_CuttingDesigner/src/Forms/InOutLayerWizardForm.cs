@@ -112,7 +112,7 @@ namespace CuttingDesigner.Forms
             return name + ".shp|" + name + ".shp|*.shp|*.shp";
         }
 
-        private static void ShowError(string message)
+        internal static void ShowError(string message)
         {
             MessageBox.Show(message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
@@ -120,7 +120,7 @@ namespace CuttingDesigner.Forms
         /// <summary>
         /// Sprawdza, czy podano ścieżkę do istniejącej warstwy wejściowej
         /// </summary>
-        private static bool CheckInputLayer(string path, string msgText)
+        internal static bool CheckInputLayer(string path, string msgText)
         {
             if (path.Length == 0)
             {

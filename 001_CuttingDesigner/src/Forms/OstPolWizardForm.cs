@@ -51,26 +51,6 @@ namespace CuttingDesigner.Forms
             set { outputLayerFileTextBox.Text = value; }
         }
 
-        private static void ShowError(string message)
-        {
-            MessageBox.Show(message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-        }
-
-        private static bool CheckInputLayer(string path, string msgText)
-        {
-            if (path.Length == 0)
-            {
-                ShowError("Podaj ścieżkę do " + msgText + "!");
-                return false;
-            }
-            if (!File.Exists(path))
-            {
-                ShowError("Brak " + msgText + "!\nPlik " + path + " nie istnieje!");
-                return false;
-            }
-            return true;
-        }
-
         private void cancelButton_Click(object sender, EventArgs e)
         {
             DialogResult = DialogResult.Cancel;
@@ -79,18 +59,18 @@ namespace CuttingDesigner.Forms
 
         private void okButton_Click(object sender, EventArgs e)
         {
-            if (!CheckInputLayer(ostPolFileTextBox.Text.Trim(), "warstwy ostępów"))
+            if (!InOutLayerWizardForm.CheckInputLayer(ostPolFileTextBox.Text.Trim(), "warstwy ostępów"))
                 return;
-            if (!CheckInputLayer(oddzPolFileTextBox.Text.Trim(), "warstwy oddziałów"))
+            if (!InOutLayerWizardForm.CheckInputLayer(oddzPolFileTextBox.Text.Trim(), "warstwy oddziałów"))
                 return;
             // Warstwa linii jest wymagana tylko przy zaznaczonej opcji
-            if (useLayerCheckBox.Checked && !CheckInputLayer(useLayerFileTextBox.Text.Trim(), "warstwy linii"))
+            if (useLayerCheckBox.Checked && !InOutLayerWizardForm.CheckInputLayer(useLayerFileTextBox.Text.Trim(), "warstwy linii"))
                 return;
 
             string outputPath = outputLayerFileTextBox.Text.Trim();
             if (outputPath.Length == 0)
             {
-                ShowError("Podaj ścieżkę do wynikowej warstwy kierunków cięć!");
+                InOutLayerWizardForm.ShowError("Podaj ścieżkę do wynikowej warstwy kierunków cięć!");
                 return;
             }
             if (File.Exists(outputPath) &&
