@@ -1326,6 +1326,8 @@ namespace TalvaVo.TML.Windows
             this.panPictureBox.TabIndex = 1;
             this.panPictureBox.TabStop = false;
             this.panPictureBox.Visible = false;
+            this.panPictureBox.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panPictureBox_MouseMove);
+            this.panPictureBox.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panPictureBox_MouseUp);
             // 
             // TMLMapView
             // 
@@ -1385,6 +1387,19 @@ namespace TalvaVo.TML.Windows
                 }
             }
             OnMapViewMouseUp(e);
+        }
+
+        // Under Mono the mouse events of a pan drag reach the pan box once it covers the map box;
+        // they are passed on to the map box's handlers in the map box's coordinates.
+
+        private void panPictureBox_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            mapViewPictureBox_MouseMove(sender, new MouseEventArgs(e.Button, e.Clicks, e.X + panPictureBox.Left, e.Y + panPictureBox.Top, e.Delta));
+        }
+
+        private void panPictureBox_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            mapViewPictureBox_MouseUp(sender, new MouseEventArgs(e.Button, e.Clicks, e.X + panPictureBox.Left, e.Y + panPictureBox.Top, e.Delta));
         }
 
         private void mapViewPictureBox_Paint(object sender, System.Windows.Forms.PaintEventArgs e)

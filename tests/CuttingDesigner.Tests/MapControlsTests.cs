@@ -135,9 +135,20 @@ public class MapControlsTests : IDisposable
     }
 
     [Fact]
-    public void ToolBarZoomInAndFullExtentChangeMapExtent()
+    public void ToolBarPanZoomInAndFullExtentChangeMapExtent()
     {
         TMLRectangle full = mapView.MapExtent;
+        // Przesuwanie: po naciśnięciu obrazek przesuwania zakrywa mapę i to on dostaje ruch i puszczenie myszy.
+        ClickToolBar(1);
+        TMLPoint start = mapView.Map.RealToScreenPoint(500600, 600200);
+        Raise(mapView.DrawPictureBox, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, (int)start.X, (int)start.Y, 0));
+        PictureBox pan = mapView.Controls.OfType<PictureBox>().Single(b => b.Visible);
+        Raise(pan, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, (int)start.X + 40 - pan.Left, (int)start.Y + 20 - pan.Top, 0));
+        Raise(pan, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, (int)start.X + 40 - pan.Left, (int)start.Y + 20 - pan.Top, 0));
+        TMLPoint moved = mapView.Map.RealToScreenPoint(500600, 600200);
+        Assert.Equal(new[] { (int)start.X + 40, (int)start.Y + 20 }, new[] { (int)Math.Round(moved.X), (int)Math.Round(moved.Y) });
+        Assert.True(mapView.DrawPictureBox.Visible);
+
         ClickToolBar(2);
         ClickMap(500600, 600200);
         Assert.Equal(full.Width / 2, mapView.MapExtent.Width, 3);
