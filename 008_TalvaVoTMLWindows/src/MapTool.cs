@@ -156,7 +156,7 @@ namespace TalvaVo.TML.Windows
 				{
 					// A polygon whose first part has fewer than three points is refused with a
 					// warning instead of being saved.
-					if (vectorLayer.GetEditMode() == TMLVectorLayerEditMode.EditShape && tmlGGeometry.GetPointsCount(0) < 3)
+					if (vectorLayer.GetShapeType() == TMLGGeometryType.Polygon && tmlGGeometry.GetPointsCount(0) < 3)
 					{
 						MessageBox.Show("Za mała liczba punktów, aby zapisać obiekt", "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 						return false;

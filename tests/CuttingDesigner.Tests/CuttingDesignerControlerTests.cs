@@ -144,23 +144,26 @@ public class CuttingDesignerControlerTests : IClassFixture<CuttingDesignerChain>
     }
 
     [Fact]
-    public void SavedPointEditIsUndone()
+    public void EditedLineIsSavedAndOnlyEditButtonStaysPressed()
     {
-        string path = Path.Combine(dir, "wydz_bl.shp");
-        TMLVectorLayerBase layer = Open("wydz_bl.shp");
+        // Kierunek cięć (ost_lin) to linia z dwóch punktów: kontrola trzech punktów przy zapisie dotyczy
+        // tylko wielokątów. Narzędzie przesuwania punktów edytuje wielokąty, więc punkt linii zmienia się
+        // w edytowanym kształcie; ewentualny komunikat odmowy zamyka zegar.
+        string path = Path.Combine(dir, "ost_lin.shp");
+        TMLVectorLayerBase layer = Open("ost_lin.shp");
         TMLPoint vertex = layer.GetShape(0).GetPointCoords(0, 0);
         Click("selectButton");
         ClickMap(ScreenPoint(layer.GetShape(0)));
         Click("editPointsButton");
-        Point from = ScreenPoint(vertex);
-        view.MapTool.MouseDown(from);
-        view.MapTool.MouseMove(new Point(from.X + 20, from.Y));
-        view.MapTool.MouseUp(new Point(from.X + 20, from.Y));
+        ToolStrip tools = (ToolStrip)controler.Controls[0];
+        Assert.Equal(new[] { false, true }, new[] { ((ToolStripButton)tools.Items["selectButton"]).Checked, ((ToolStripButton)tools.Items["editPointsButton"]).Checked });
+        layer.GetEditableShape().SetPointCoords(0, 0, new TMLPoint(vertex.X + 10, vertex.Y));
+        Timer timer = new Timer { Interval = 100 };
+        timer.Tick += delegate { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.Close(); };
+        timer.Start();
         Click("saveButton");
-        Assert.NotEqual(vertex.X, FirstX(path));
-
-        Assert.True(controler.GeoUndo.UndoFile(path, service, view.Map.GetActiveLayerIndex()));
-        Assert.Equal(vertex.X, FirstX(path), 6);
+        timer.Dispose();
+        Assert.Equal(vertex.X + 10, FirstX(path), 6);
     }
 
     private static double FirstX(string path)

@@ -303,7 +303,7 @@ namespace CuttingDesigner.Controls
 
         private void SetTool(ToolStripButton button, TMLMapToolMode mode, string hint)
         {
-            activeToolButton = null;
+            ReleaseTool();
             mapView.MapToolMode = mode;
             activeToolButton = button;
             button.Checked = true;
