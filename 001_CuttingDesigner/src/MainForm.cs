@@ -1789,6 +1789,9 @@ namespace CuttingDesigner
         private void runGeomWizard(TMLVectorLayerBase layer, int nrOst)
         {
            
+            // Both menu items of the wydz_bl wizard set pasZrebFragment themselves; every other wizard clears it.
+            if (layer == null || ((TMLLayer)layer).GetName().ToUpper() != "WYDZ_BL.SHP")
+                pasZrebFragment = false;
             if (layer == null)
             {
                 // A null layer is passed to the wizard as an empty name and path.

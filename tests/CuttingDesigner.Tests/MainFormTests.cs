@@ -191,6 +191,20 @@ public class MainFormTests : IDisposable
     }
 
     [Fact]
+    public void WizardAfterOstepStripMenuReplacesItsLayers()
+    {
+        Start();
+        GenerateDerivedLayers();
+        // Ostęp > pasy zrębowe bez zaznaczonego ostępu kończy się komunikatem (zamyka go zegar);
+        // kolejny kreator zastępuje swoje warstwy na mapie zamiast dodawać je drugi raz.
+        Menu("WydzBl2ToolStripMenuItem");
+        foreach (string file in Directory.GetFiles(dir, "*_*.*"))
+            File.Delete(file);
+        GenerateDerivedLayers();
+        Assert.Equal(4, Layers().Distinct().Count());
+    }
+
+    [Fact]
     public void MapMenuMovesRemovesLayersAndClearsSelection()
     {
         Start();
