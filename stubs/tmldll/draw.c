@@ -5,7 +5,7 @@
 #include <math.h>
 #include "tml.h"
 
-typedef void GpGraphics, GpPen, GpBrush, GpPath, GpFont, GpFontFamily, GpStringFormat;
+typedef void GpGraphics, GpPen, GpBrush, GpPath, GpFont, GpFontFamily, GpStringFormat, GpImage;
 typedef struct { float x, y; } PF;
 typedef struct { float x, y, w, h; } RF;
 extern int GdipCreateFromHDC(void *hdc, GpGraphics **g);
@@ -40,6 +40,11 @@ extern int GdipSetStringFormatAlign(GpStringFormat *fmt, int align);
 extern int GdipSetStringFormatLineAlign(GpStringFormat *fmt, int align);
 extern int GdipDeleteStringFormat(GpStringFormat *fmt);
 extern int GdipDrawString(GpGraphics *g, const u16 *s, int len, GpFont *f, const RF *r, GpStringFormat *fmt, GpBrush *b);
+extern int GdipLoadImageFromFile(const u16 *file, GpImage **img);
+extern int GdipGetImageWidth(GpImage *img, unsigned *w);
+extern int GdipGetImageHeight(GpImage *img, unsigned *h);
+extern int GdipDrawImageRectI(GpGraphics *g, GpImage *img, int x, int y, int w, int h);
+extern int GdipDisposeImage(GpImage *img);
 
 /* tml.c / layer.c entry points reused here */
 int TMLMapGetExtent(void *h, double *x0, double *y0, double *x1, double *y1);
@@ -174,6 +179,19 @@ static void draw_geom(Ctx *c, TGeom *g, TSymbol *s, int alpha)
             for (int j = 0; j < g->parts[i].n; j++) text(c, ch, f, b, pt(c, g->parts[i].p[j]));
         GdipDeleteBrush(b);
         if (f) GdipDeleteFont(f);
+    } else if (s->type == 4) {
+        /* icon symbol: its bitmap, else its file's image, centred on every point */
+        GpImage *img = s->bitmap;
+        unsigned w = 0, h = 0;
+        if (img || !GdipLoadImageFromFile(s->iconPath, &img)) {
+            GdipGetImageWidth(img, &w); GdipGetImageHeight(img, &h);
+            for (int i = 0; i < g->nparts; i++)
+                for (int j = 0; j < g->parts[i].n; j++) {
+                    PF p = pt(c, g->parts[i].p[j]);
+                    GdipDrawImageRectI(c->g, img, p.x - w / 2, p.y - h / 2, w, h);
+                }
+            if (img != s->bitmap) GdipDisposeImage(img);
+        }
     } else if (g->type == 5) {
         GpPath *path = NULL;
         GdipCreatePath(0, &path);

@@ -4,6 +4,9 @@
 #include <string.h>
 #include "tml.h"
 
+extern int GdipCloneImage(void *img, void **clone);
+extern int GdipDisposeImage(void *img);
+
 /* ---- symbols ---- */
 TSymbol *symbol_new(int type)
 {
@@ -21,7 +24,8 @@ TSymbol *symbol_new(int type)
 
 void symbol_free(TSymbol *s)
 {
-    free(s->fontName); free(s->bitmapBrush);
+    free(s->fontName); free(s->bitmapBrush); free(s->iconPath);
+    GdipDisposeImage(s->bitmap);
     obj_free(s);
 }
 
@@ -68,6 +72,8 @@ SET(TMLFontSymbolSetFontItalic, TSymbol, K_SYMBOL, fontItalic)
 SETS(TMLFontSymbolSetFontName, TSymbol, K_SYMBOL, fontName)
 SET(TMLFontSymbolSetFontSize, TSymbol, K_SYMBOL, fontSize)
 SET(TMLFontSymbolSetFontUnderLine, TSymbol, K_SYMBOL, fontUnderline)
+GETS(TMLIconSymbolGetIconFilePath, TSymbol, K_SYMBOL, iconPath)
+SETS(TMLIconSymbolSetIconFilePath, TSymbol, K_SYMBOL, iconPath)
 
 EXPORT int TMLLineSymbolSetLineEnding(void *h, int type, int size)
 {
@@ -76,6 +82,17 @@ EXPORT int TMLLineSymbolSetLineEnding(void *h, int type, int size)
     if (!s) return 1;
     s->endType = type; s->endSize = size;
     return 0;
+}
+
+/* The hbitmap of Mono's Bitmap.GetHbitmap() is a libgdiplus image: the symbol keeps a copy, NULL clears it. */
+EXPORT int TMLIconSymbolSetHBitmap(void *h, void *hbitmap)
+{
+    LOCK;
+    TSymbol *s = live(h, K_SYMBOL);
+    if (!s) return 1;
+    GdipDisposeImage(s->bitmap);
+    s->bitmap = NULL;
+    return hbitmap && GdipCloneImage(hbitmap, &s->bitmap);
 }
 
 /* ---- label renderers ---- */

@@ -32,6 +32,8 @@ typedef struct TSymbol {
     int pointSize, pointStyle;
     u16 *fontName;
     int fontSize, fontBold, fontItalic, fontUnderline, fontColor, fontAngle, fontIndex;
+    u16 *iconPath;
+    void *bitmap;                   /* icon: libgdiplus image drawn instead of the file's */
 } TSymbol;
 
 typedef struct { char *key; double min, max; TSymbol *sym; } TClass;  /* key: CP1250 bytes */

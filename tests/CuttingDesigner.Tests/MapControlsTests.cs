@@ -230,4 +230,38 @@ public class MapControlsTests : IDisposable
         Assert.Equal(new object[] { TMLSymbolLineStyle.Dash, 3, Color.Green.ToArgb() },
             new object[] { symbol.LineStyle, symbol.LineWidth, symbol.LineColor.ToArgb() });
     }
+
+    [Fact]
+    public void IconSymbolDialogSetsIconDrawnOnPointLayer()
+    {
+        // Ikona: czerwony obrazek 8x8 zapisany jako .png; warstwa punktowa z jednym punktem i symbolem ikony.
+        string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+        using (Bitmap icon = new Bitmap(8, 8))
+        {
+            using (Graphics g = Graphics.FromImage(icon))
+                g.Clear(Color.Red);
+            icon.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+        }
+        TMLVectorLayerMemory points = mapView.Map.AddVectorLayerMemory(TMLGGeometryType.Point);
+        points.AddNewShape().AddPart(new TMLPoint(500300, 600200));
+        points.UpdateShape();
+        TMLSymbol symbol = points.GetVectorRenderer().CreateDefaultSymbol(TMLSymbolType.Icon);
+        // Plik wybrany w oknie trafia na listę ścieżek i zostaje zaznaczony (jak po "..." i OpenFileDialog).
+        WhenShown("TMLIconSymbolEditForm", f =>
+        {
+            ComboBox paths = Find<ComboBox>(f, "iconFilePathComboBox");
+            paths.Items.Insert(0, png);
+            paths.SelectedItem = png;
+            Find<Button>(f, "okButton").PerformClick();
+        });
+
+        Assert.Equal(DialogResult.OK, new TMLSymbolEditDialog { Symbol = symbol }.ShowDialog(form));
+        Assert.Equal(png, ((TMLIconSymbol)points.GetVectorRenderer().GetDefaultSymbol()).IconFilePath);
+        using (Bitmap bmp = new Bitmap(640, 420))
+        {
+            mapView.Map.DrawBitmapOnBitmap(bmp, 0, 0);
+            TMLPoint p = mapView.Map.RealToScreenPoint(500300, 600200);
+            Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel((int)p.X + 3, (int)p.Y - 3).ToArgb());
+        }
+    }
 }
