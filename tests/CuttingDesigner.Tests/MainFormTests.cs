@@ -262,6 +262,17 @@ public class MainFormTests : IDisposable
     }
 
     [Fact]
+    public void EtatPanelOpensAtDesignerHeight()
+    {
+        Start();
+        Menu("showEtatToolStripMenuItem");
+        // Panel etatu (Panel2, FixedPanel) ma wysokość z projektanta, nie 46 px kontrolki: mieści nagłówek
+        // i wiersze gospodarstw próbki GP, GZ, O
+        DataGridView grid = (DataGridView)form.Controls.Find("etatGridView", true)[0];
+        Assert.True(grid.Height >= grid.ColumnHeadersHeight + 3 * grid.RowTemplate.Height, grid.Height.ToString());
+    }
+
+    [Fact]
     public void UndoRestoresEditedLayer()
     {
         Start();

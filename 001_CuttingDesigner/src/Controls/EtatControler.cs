@@ -65,6 +65,18 @@ namespace CuttingDesigner.Controls
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Panel etatu w Panel2 (MainForm): Mono nie ustawia wysokości zwiniętego Panel2 przy SplitterDistance
+        /// (zostaje 46 px z domyślnego rozmiaru), a przy FixedPanel = Panel2 zachowuje ją po rozwinięciu;
+        /// ustala ją jak .NET: wysokość - SplitterDistance - SplitterWidth
+        /// </summary>
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            SplitContainer split = (SplitContainer)Parent.Parent;
+            split.SplitterMoved += (s, a) => Parent.Height = split.Height - a.SplitY - split.SplitterWidth;
+        }
+
         #region Właściwości
 
         public DBMBaseManager BaseManager
