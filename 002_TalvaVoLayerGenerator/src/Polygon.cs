@@ -1,3 +1,5 @@
+// Zastepstwo: klasa opakowujaca biblioteke obcinania wielokatow w stylu GPC (Clip(GpcOperation, Polygon)),
+// ktorej brakuje w dostarczonym kodzie; operacje wykonuje biblioteka Clipper2 (pakiet NuGet).
 namespace TalvaVo.LayerGenerator
 {
     using Clipper2Lib;

@@ -184,7 +184,8 @@ namespace TalvaVo.MapLegend.Control
         public System.Drawing.Image GenerateImage(MapLegendControl mapControl, double genScale, bool rendDesc)
         {
             // Generate the image
-            Bitmap img = new Bitmap(legendSizeVar.Width, legendSizeVar.Height, PixelFormat.Format32bppRgb); // 32 bpp: pod Mono bitmapa 24 bpp nie jest wyświetlana
+            // 32 bpp: under Mono a 24 bpp bitmap is not displayed.
+            Bitmap img = new Bitmap(legendSizeVar.Width, legendSizeVar.Height, PixelFormat.Format32bppRgb);
             Graphics gfx = Graphics.FromImage(img);
 
             FillTransparent(gfx);

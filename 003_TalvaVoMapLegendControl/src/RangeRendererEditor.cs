@@ -547,7 +547,7 @@ namespace TalvaVo.MapLegend.Control
                     short count = Convert.ToInt16(numUDRangeCount.Value);
 
                     // Both branches compute the same increment. Only the label format differs, and
-                    // short fields are shown rounded to whole numbers.
+                    // integer fields are shown rounded to whole numbers.
                     if (field.FieldType == MapLegendFieldType.Integer)
                     {
 

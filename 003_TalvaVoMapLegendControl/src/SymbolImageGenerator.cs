@@ -106,9 +106,10 @@ namespace TalvaVo.MapLegend.Control
 
 		public Image GenerateImage(MapLegendSymbol symbol)
 		{
-			// 24bpp has no alpha channel, so transparency relies on the cleared background colour
-			// being keyed out by the consumer, for example an ImageList's TransparentColor.
-			Bitmap bmp = new Bitmap(imgSizeVar.Width, imgSizeVar.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb); // 32 bpp: pod Mono bitmapa 24 bpp nie jest wyświetlana
+			// 32bpp (under Mono a 24bpp bitmap is not displayed) without an alpha channel, so transparency
+			// relies on the cleared background colour being keyed out by the consumer, for example an
+			// ImageList's TransparentColor.
+			Bitmap bmp = new Bitmap(imgSizeVar.Width, imgSizeVar.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 			Graphics gfx = Graphics.FromImage(bmp);
 			try
 			{

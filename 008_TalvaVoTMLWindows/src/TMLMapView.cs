@@ -983,7 +983,8 @@ namespace TalvaVo.TML.Windows
                         {
                             iMapViewClientSize.Height = 1;
                         }
-                        this.mapViewBmp = new Bitmap(iMapViewClientSize.Width, iMapViewClientSize.Height, PixelFormat.Format32bppRgb); // 32 bpp: pod Mono bitmapa 24 bpp nie jest wyświetlana
+                        // 32 bpp: under Mono a 24 bpp bitmap is not displayed.
+                        this.mapViewBmp = new Bitmap(iMapViewClientSize.Width, iMapViewClientSize.Height, PixelFormat.Format32bppRgb);
                         // The map is given the new size and reattached to the window handle each
                         // time the bitmap is replaced, so map drawing matches the bitmap's size.
                         this.map.SetWindowSize(iMapViewClientSize.Width, iMapViewClientSize.Height);

@@ -155,9 +155,9 @@ namespace TalvaVo.TML.Windows
 					toPrevExtentToolBarButton.DropDownMenu = toPrevExtentContextMenu;
 				}
 				else {
-					// The drop-down menu is detached when there is nothing to step to, so its
-					// arrow offers no list of stale steps.
-					toPrevExtentToolBarButton.DropDownMenu = new ContextMenu(); // Mono nie przyjmuje null; puste menu nie ma kroków
+					// The drop-down menu is replaced by an empty one when there is nothing to step
+					// to (Mono does not accept null), so its arrow offers no list of stale steps.
+					toPrevExtentToolBarButton.DropDownMenu = new ContextMenu();
 				}
 
 				// Next extents:
@@ -174,7 +174,7 @@ namespace TalvaVo.TML.Windows
 					toNextExtentToolBarButton.DropDownMenu = toNextExtentContextMenu;
 				}
 				else {
-					toNextExtentToolBarButton.DropDownMenu = new ContextMenu(); // Mono nie przyjmuje null
+					toNextExtentToolBarButton.DropDownMenu = new ContextMenu();
 				}
 			}
 		}

@@ -1,5 +1,5 @@
-/* Stand-in for the native map engine tmldll.dll: drawing through libgdiplus. Under Mono the hdc is
-   libgdiplus's own GpGraphics (NATIVE.md 0.8): released on entry, taken back before return. */
+/* Stand-in for the native map engine tmldll.dll: drawing through libgdiplus. Under Mono the hdc that
+   Graphics.GetHdc() hands over is libgdiplus's own GpGraphics: released on entry, taken back before return. */
 #include <stdlib.h>
 #include <string.h>
 #include <math.h>
@@ -88,7 +88,7 @@ static int field_of(TLayer *l, TRenderer *r)
     return i;
 }
 
-/* Symbol the renderer gives record rec (NATIVE.md 2.5). */
+/* Symbol the renderer gives record rec. */
 static TSymbol *pick(TLayer *l, TRenderer *r, int rec, int fld)
 {
     if (!r->type) return r->def;

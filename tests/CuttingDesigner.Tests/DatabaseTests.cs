@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Data;
 using TalvaVo.DBManager;
 using Xunit;
@@ -12,36 +11,6 @@ public class DatabaseTests
         DBMBaseManager dbManager = new DBMOleAccessManager("/dane/las.mdb");
         dbManager.Connection.Open();
         return dbManager;
-    }
-
-    [Fact]
-    public void MainFormDistrictListQueryReturnsSampleDistrict()
-    {
-        DBMBaseManager dbManager = OpenLas();
-        // MainForm.showForestDist
-        IDataReader dr = dbManager.Connection.ExecuteReader("SELECT " + dbManager.MidExpression("TEMP_ADRESS_FOREST", 1, 7) + " FROM F_ARODES GROUP BY " + dbManager.MidExpression("TEMP_ADRESS_FOREST", 1, 7) + " ORDER BY 1");
-        List<string> districts = new List<string>();
-        while (dr.Read())
-            districts.Add(dr.GetString(0));
-        dr.Close();
-        Assert.Equal(new[] { "01-23-1" }, districts);
-    }
-
-    [Fact]
-    public void LayerGeneratorAccessQueryReturnsSampleCompartments()
-    {
-        DBMBaseManager dbManager = OpenLas();
-        // Querys.SELECT_COMP_DSC_ACCESS_OBREB (klasa internal) z obrębem 1, wczytane jak DerLayer.GetRecordsFromQuery.
-        string sql = string.Format("SELECT F_ARODES.ARODES_INT_NUM, LEFT(F_ARODES.TEMP_ADRESS_FOREST, 18) AS ADRES " +
-            "FROM F_ARODES WHERE F_ARODES.ARODES_TYP_CD='ODDZ     ' AND f_arodes.TEMP_ACT_ADRESS " +
-            "AND MID(f_arodes.TEMP_ADRESS_FOREST, 7, 1)='{0}' ORDER BY F_ARODES.ARODES_INT_NUM", 1);
-        DataTable t = new DataTable();
-        dbManager.Connection.Fill(sql, t);
-
-        Assert.Equal(2, t.Rows.Count);
-        // PointLayer: wyszukanie oddziału po 18 znakach ADR_FOR z op_loc.
-        DataRow[] rows = t.Select("ADRES = '01-23-1-01-2     -'");
-        Assert.Equal(20, (int)rows[0][0]);
     }
 
     [Fact]

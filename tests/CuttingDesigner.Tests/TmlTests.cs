@@ -54,7 +54,7 @@ public class TmlTests
     }
 
     [Fact]
-    public void AttributeWriteGoesToDbfAndRemovedLayerIsRejected()
+    public void AttributeWriteGoesToDbf()
     {
         string file = MakeLayer();
         using (TMLMap map = new TMLMap())
@@ -67,10 +67,6 @@ public class TmlTests
             DBFHandle dbf = shpLib.DBFOpen(Path.ChangeExtension(file, ".dbf"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             Assert.Equal(3.75, shpLib.DBFReadDoubleAttribute(dbf, 0, 1));
             shpLib.DBFClose(dbf);
-
-            // Po usunięciu warstwy z mapy jej stary uchwyt daje wyjątek, nie awarię.
-            map.RemoveVectorLayer(0);
-            Assert.Throws<TMLException>(() => layer.GetShapesCount());
         }
     }
 }

@@ -73,8 +73,9 @@ namespace CuttingDesigner.Controls
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
-            SplitContainer split = (SplitContainer)Parent.Parent;
-            split.SplitterMoved += (s, a) => Parent.Height = split.Height - a.SplitY - split.SplitterWidth;
+            SplitContainer split = Parent == null ? null : Parent.Parent as SplitContainer;
+            if (split != null)
+                split.SplitterMoved += (s, a) => Parent.Height = split.Height - a.SplitY - split.SplitterWidth;
         }
 
         #region Właściwości
