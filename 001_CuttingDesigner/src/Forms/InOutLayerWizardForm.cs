@@ -112,11 +112,6 @@ namespace CuttingDesigner.Forms
             return name + ".shp|" + name + ".shp|*.shp|*.shp";
         }
 
-        internal static void ShowError(string message)
-        {
-            MessageBox.Show(message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-        }
-
         /// <summary>
         /// Sprawdza, czy podano ścieżkę do istniejącej warstwy wejściowej
         /// </summary>
@@ -124,15 +119,28 @@ namespace CuttingDesigner.Forms
         {
             if (path.Length == 0)
             {
-                ShowError("Podaj ścieżkę do " + msgText + "!");
+                WydzBlForm.ShowError("Podaj ścieżkę do " + msgText + "!");
                 return false;
             }
             if (!File.Exists(path))
             {
-                ShowError("Brak " + msgText + "!\nPlik " + path + " nie istnieje!");
+                WydzBlForm.ShowError("Brak " + msgText + "!\nPlik " + path + " nie istnieje!");
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Sprawdza, czy podano ścieżkę do warstwy wynikowej; istniejący plik nadpisuje tylko za zgodą użytkownika
+        /// </summary>
+        internal static bool CheckOutputLayer(string path, string msgText)
+        {
+            if (path.Length == 0)
+            {
+                WydzBlForm.ShowError("Podaj ścieżkę do wynikowej " + msgText + "!");
+                return false;
+            }
+            return !File.Exists(path) || WydzBlForm.AskYesNo("Plik " + path + " istnieje. Czy nadpisać istniejący plik?");
         }
 
         private void cancelButton_Click(object sender, EventArgs e)
@@ -148,15 +156,7 @@ namespace CuttingDesigner.Forms
             if (inputLayerNumber == 2 && !CheckInputLayer(inputLayer2FileTextBox.Text.Trim(), inputLayer2MsgText))
                 return;
 
-            string outputPath = outputLayerFileTextBox.Text.Trim();
-            if (outputPath.Length == 0)
-            {
-                ShowError("Podaj ścieżkę do wynikowej " + outputLayerMsgText + "!");
-                return;
-            }
-            if (File.Exists(outputPath) &&
-                MessageBox.Show("Plik " + outputPath + " istnieje. Czy nadpisać istniejący plik?", "Pytanie",
-                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            if (!CheckOutputLayer(outputLayerFileTextBox.Text.Trim(), outputLayerMsgText))
                 return;
 
             DialogResult = DialogResult.OK;

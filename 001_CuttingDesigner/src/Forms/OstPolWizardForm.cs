@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows.Forms;
 
 namespace CuttingDesigner.Forms
@@ -67,15 +66,7 @@ namespace CuttingDesigner.Forms
             if (useLayerCheckBox.Checked && !InOutLayerWizardForm.CheckInputLayer(useLayerFileTextBox.Text.Trim(), "warstwy linii"))
                 return;
 
-            string outputPath = outputLayerFileTextBox.Text.Trim();
-            if (outputPath.Length == 0)
-            {
-                InOutLayerWizardForm.ShowError("Podaj ścieżkę do wynikowej warstwy kierunków cięć!");
-                return;
-            }
-            if (File.Exists(outputPath) &&
-                MessageBox.Show("Plik " + outputPath + " istnieje. Czy nadpisać istniejący plik?", "Pytanie",
-                    MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+            if (!InOutLayerWizardForm.CheckOutputLayer(outputLayerFileTextBox.Text.Trim(), "warstwy kierunków cięć"))
                 return;
 
             DialogResult = DialogResult.OK;

@@ -89,12 +89,12 @@ namespace CuttingDesigner.Forms
             Close();
         }
 
-        private static void ShowError(string message)
+        internal static void ShowError(string message)
         {
             MessageBox.Show(message, "Błąd", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
 
-        private static bool AskYesNo(string question)
+        internal static bool AskYesNo(string question)
         {
             return MessageBox.Show(question, "Pytanie", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
         }
