@@ -276,11 +276,11 @@ namespace CuttingDesigner
                     SHPObject singleShape = Polygon2SHPObject(shapes, shapes.Length);
                     shpLib.SHPComputeExtents(ref singleShape);
                     int iObject = shpLib.SHPWriteObject(hSHPDest, -1, singleShape);
-                    // Uses the row counter i, not iObject, as the dbf row. After a skipped
-                    // non-multipolygon row the attributes and shapes no longer line up.
-                    shpLib.DBFWriteIntegerAttribute(hDBFDest, i, 0, i + 1);
-                    shpLib.DBFWriteIntegerAttribute(hDBFDest, i, 1, Id);
-                    shpLib.DBFWriteStringAttribute(hDBFDest, i, 2, Adress);
+                    // Uses the shape index iObject as the dbf row, so attributes and shapes
+                    // stay lined up when non-multipolygon rows are skipped.
+                    shpLib.DBFWriteIntegerAttribute(hDBFDest, iObject, 0, iObject + 1);
+                    shpLib.DBFWriteIntegerAttribute(hDBFDest, iObject, 1, Id);
+                    shpLib.DBFWriteStringAttribute(hDBFDest, iObject, 2, Adress);
                 }
                 i++;
             }
