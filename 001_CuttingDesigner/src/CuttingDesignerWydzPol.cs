@@ -309,9 +309,9 @@ namespace CuttingDesigner
 
                 string atrId = "";
                 int amId = 0;
-                // The null check tests ID_ADRES, but the string read here is ADR_LES. A record
-                // with a null ID_ADRES leaves atrId empty, and Substring(6, 1) then throws.
-                if (!gsl.DBFIsAttributeNULL(inDbf, i, adresIdAtrNr))
+                // The null check tests ADR_LES, the same field that is read here. A record
+                // with a null ADR_LES leaves atrId empty, and Substring(6, 1) then throws.
+                if (!gsl.DBFIsAttributeNULL(inDbf, i, adresFoTmlAtrNr))
                     atrId = gsl.DBFReadStringAttribute(inDbf, i, adresFoTmlAtrNr);
                 // The district key is taken from the same position as in the management-area rows.
                 // A key with no configurator makes the dictionary lookups below throw
