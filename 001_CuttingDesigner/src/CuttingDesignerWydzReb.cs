@@ -141,9 +141,8 @@ namespace CuttingDesigner
 				TMLVectorLayerShapefile tmlWydzReb = FindMapLayer("wydz_reb.shp");
 				TMLVectorLayerShapefile tmlOddzPol = FindMapLayer("oddz_pol.shp");
 
-				// oddz_pol is not checked here; the compartment list is built from tmlOddzPol even
-				// when it was not found on the map.
-				if (nrOst >= 0 && tmlOstPol != null && tmlWydzReb != null)
+				// Single-group mode needs oddz_pol on the map and an existing wydz_bl, as in the dialog.
+				if (nrOst >= 0 && tmlOstPol != null && tmlWydzReb != null && tmlOddzPol != null && FindLayer("wydz_bl.shp").Length > 0)
 				{
 					#region Utworzenie tymczasowej ostPol tylko z ostępem na liście
 					List<string> nrOstList = new List<string>();
