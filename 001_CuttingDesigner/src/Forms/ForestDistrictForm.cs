@@ -41,8 +41,8 @@ namespace CuttingDesigner.Forms
 
         private void ForestDistrictForm_Activated(object sender, EventArgs e)
         {
-            // Runs on every activation and moves the selection back to the first entry.
-            if (forestDistListBox.Items.Count > 0)
+            // Runs on every activation and selects the first entry when nothing is selected yet.
+            if (forestDistListBox.Items.Count > 0 && forestDistListBox.SelectedIndex < 0)
             {
                 forestDistListBox.SelectedIndex = 0;
             }
