@@ -1043,9 +1043,11 @@ namespace CuttingDesigner
             etatControler.ComputeEtatCur();
             etatControler.PopulateDataTable();
 
-            // No recompute follows the GZ step here. The result shown afterwards comes from
+            // The GZ step is recomputed too. The result shown afterwards comes from
             // RedrawRefresh in etatAllEnd.
             gz = etatControler.AddGZ();
+            etatControler.ComputeEtatCur();
+            etatControler.PopulateDataTable();
         }
 
         #endregion
