@@ -329,10 +329,13 @@ namespace CuttingDesigner.Misc
                 if (listFile.Count == MAX_QUEUE_NUMBER)
                 {
                     DeleteFile(path, listFile.First.Value);                    
-                    DeleteFile2(path2, listFile2.First.Value);
+                    if (listFile2.Count > 0)
+                    {
+                        DeleteFile2(path2, listFile2.First.Value);
+                        listFile2.RemoveFirst();
+                    }
 
                     listFile.RemoveFirst();
-                    listFile2.RemoveFirst();
                     editDesc.RemoveFirst();
                 }
             }
@@ -361,11 +364,19 @@ namespace CuttingDesigner.Misc
             
             string fileName2 = Path.GetFileNameWithoutExtension(path2);
             string ext = Path.GetExtension(path2);
-            string saveFile4 = Path.Combine(backupDir, fileName2.Trim() + nextNumber.ToString().Trim() + ext);
+            string dir2 = Path.GetDirectoryName(path2);
+            string backupDir2 = Path.Combine(dir2, BACKUP_DIR);
+
+            if (!Directory.Exists(backupDir2))
+            {
+                Directory.CreateDirectory(backupDir2);
+            }
+
+            string saveFile4 = Path.Combine(backupDir2, fileName2.Trim() + nextNumber.ToString().Trim() + ext);
                         
-            // The companion is read from the layer's directory, not from path2's. Its backup goes
-            // into the layer's backup folder.
-            File.Copy(Path.Combine(dir, fileName2 + ext), saveFile4, true);
+            // The companion is read from path2's directory. Its backup goes into the backup
+            // folder beside the companion.
+            File.Copy(Path.Combine(dir2, fileName2 + ext), saveFile4, true);
 
             return (true);
         }        
