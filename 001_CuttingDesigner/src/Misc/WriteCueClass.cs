@@ -276,7 +276,7 @@ namespace CuttingDesigner.Misc
                 {
                     iai = true;
                 }
-                else if (s == "IIIA")
+                else if (s == "IIIA" || s == "IIIAU")
                 {
                     iiia2 = true;
                 }
