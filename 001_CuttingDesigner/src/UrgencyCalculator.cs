@@ -73,12 +73,12 @@ namespace CuttingDesigner
                 // block change.
                 nr_obr_temp = (int)view[0]["nr_obr"];
                 nr_ost_temp = (int)view[0]["nr_ost"];
-                nr_bl_temp = (int)view[0]["nr_ost"];
+                nr_bl_temp = (int)view[0]["nr_bl"];
                 for (int i = 0; i < view.Count; i++)
                 {
                     nr_obr_new = (int)view[i]["nr_obr"];
                     nr_ost_new = (int)view[i]["nr_ost"];
-                    nr_bl_new = (int)view[i]["nr_ost"];
+                    nr_bl_new = (int)view[i]["nr_bl"];
                     r = (double)view[i]["r"];
                     pow = (double)view[i]["pow"];
                     oblig = (int)view[i]["oblig"];
@@ -102,11 +102,19 @@ namespace CuttingDesigner
                         oblig_sum = 0;
                         urgency = 0;
                     }
-                    a = r * pow;
+                    a = a + r * pow;
                     w = w + pow;
                     // A single row with oblig -1 marks the whole block as -1 until the
                     // accumulators are reset.
                     if (oblig == -1) oblig_sum = -1;
+                    if (i == view.Count - 1)
+                    {
+                        if (w != 0)
+                            ra = a / w;
+                        else
+                            ra = 0;
+                        wydzBlDataTable.Rows.Add(nr_bl_temp, ra, urgency, oblig_sum);
+                    }
                     
                 }            
             }
