@@ -195,15 +195,14 @@ namespace TalvaVo.LayerGenerator
 
 
         /// <summary>
-        /// Splitting stops at a delimiter found at position 0, because IndexOf must be greater than
-        /// zero. So "-a-b" gives one element holding the whole string, and "a--b" gives "a" and
-        /// "-b".
+        /// Splits at every occurrence of the delimiter and keeps empty pieces, so "-a-b" gives "",
+        /// "a" and "b", and "a--b" gives "a", "" and "b".
         /// </summary>
         private static string[] GetDelimitedData(string str, string delim)
         {
             ArrayList holder = new ArrayList();
             int idx = 0;
-            while ((idx = str.IndexOf(delim)) > 0)
+            while (delim.Length > 0 && (idx = str.IndexOf(delim, StringComparison.Ordinal)) >= 0)
             {
                 holder.Add(str.Substring(0, idx));
                 str = str.Substring(idx + delim.Length);
