@@ -72,18 +72,18 @@ namespace TalvaVo.LayerGenerator
 
             if (a == 0)
             {
-                result.P0.X = segm.P0.X;
-                result.P0.Y = dist + segm.P0.Y;
-                result.P1.X = segm.P1.X;
-                result.P1.Y = dist + segm.P1.Y;
+                result.P0.X = dist + segm.P0.X;
+                result.P0.Y = segm.P0.Y;
+                result.P1.X = dist + segm.P1.X;
+                result.P1.Y = segm.P1.Y;
                 return result;
             }
 
             double alfa = Math.Atan(b / a);
 
-            result.P0.X = dist * Math.Sin(alfa) + segm.P0.X;
+            result.P0.X = -dist * Math.Sin(alfa) + segm.P0.X;
             result.P0.Y = dist * Math.Cos(alfa) + segm.P0.Y;
-            result.P1.X = dist * Math.Sin(alfa) + segm.P1.X;
+            result.P1.X = -dist * Math.Sin(alfa) + segm.P1.X;
             result.P1.Y = dist * Math.Cos(alfa) + segm.P1.Y;
 
             return result;
@@ -1377,8 +1377,8 @@ namespace TalvaVo.LayerGenerator
         }
 
         /// <summary>
-        /// The marker branches set outputs but do not return, so the general formula then
-        /// overwrites them, using m as a slope.
+        /// The marker branches set the outputs and return at once; otherwise the general formula
+        /// uses m as a slope.
         /// </summary>
         public static bool MoveParallelByDistance(double x1, double y1, double x2, double y2, double m, double n,
                                                     double dist, double m_perp, double n_perp,
@@ -1388,6 +1388,7 @@ namespace TalvaVo.LayerGenerator
             {
                 x_out1 = x1; x_out2 = x2;
                 y_out1 = y1 + dist; y_out2 = y2 + dist;
+                return true;
 
             }
 
@@ -1395,6 +1396,7 @@ namespace TalvaVo.LayerGenerator
             {
                 y_out1 = y1; y_out2 = y2;
                 x_out1 = x1 + dist; x_out2 = x2 + dist;
+                return true;
 
             }
 
