@@ -378,6 +378,7 @@ namespace TalvaVo.LayerGenerator
 					}
 					// Rule 2 tests the line's own crossing count. It is not nested under rule 1,
 					// so it runs whenever rule 1 did not write a segment.
+					cdX1 = p1.X;cdY1 = p1.Y;cdX2 = p2.X;cdY2 = p2.Y;
 					if (Geom.CrossSegmentAgainstPoly(ref cdX1, ref cdY1, ref cdX2, ref cdY2, tmpPolyShape) == 2) {
 							oLineObjects[j].Extra = "2";
 							double scaleFactor = 2.0*Math.Max(tmpPolyShape.dfYMax-tmpPolyShape.dfYMin,
@@ -401,6 +402,7 @@ namespace TalvaVo.LayerGenerator
 								}
 							}
 					}
+					cdX1 = p1.X;cdY1 = p1.Y;cdX2 = p2.X;cdY2 = p2.Y;
 					//Jezeli przecina polygon dokladnie w jednym punkcie (12), przeciecie do tego punktu z przesunieciem
 					if ((Geom.CrossSegmentAgainstPoly(ref cdX1, ref cdY1, ref cdX2, ref cdY2, tmpPolyShape) == 1) &&
 					    	((Geom.Distance2D(p1.X, p1.Y, cdX1, cdY1) / Geom.Distance2D(p1.X, p1.Y, p2.X, p2.Y)) >= 0.5)) {
@@ -1222,6 +1224,7 @@ namespace TalvaVo.LayerGenerator
                                                                   p2Y);
                                 if (Geom.ScaleSegment(ref p1X, ref p1Y, ref p2X, ref p2Y, scaleFactor, ref scaledX, ref scaledY))
                                 {
+                                    double sX1 = p1X, sY1 = p1Y, sX2 = p2X, sY2 = p2Y;
                                     if (Geom.CrossSegmentAgainstPoly(ref p1X, ref p1Y, ref p2X, ref p2Y, ostShp[i].SHP) >= 2)
                                     {
                                         if (!swapon)
@@ -1249,8 +1252,9 @@ namespace TalvaVo.LayerGenerator
                                         ostShp[i].Extra = scaledX.ToString();
                                     }
                                     // The same segment may also be written for the neighbour. That
-                                    // record still takes unit i's attributes but uses the
+                                    // record takes the neighbour's attributes and uses the
                                     // neighbour's area for IS_TINY.
+                                    p1X = sX1; p1Y = sY1; p2X = sX2; p2Y = sY2;
                                     if (Geom.CrossSegmentAgainstPoly(ref p1X, ref p1Y, ref p2X, ref p2Y, ostShp[closest1Index].SHP) >= 2)
                                     {
                                         if (!swapon)
@@ -1269,7 +1273,7 @@ namespace TalvaVo.LayerGenerator
                                                                                             new double[] { p2Y, p1Y },
                                                                                             null));
                                         }
-                                        RewriteDBFRecord(dOst, dDestF, ostShp[i].SHP.nShapeId, shpCount);
+                                        RewriteDBFRecord(dOst, dDestF, ostShp[closest1Index].SHP.nShapeId, shpCount);
 
                                         shpLib.DBFWriteIntegerAttribute(dDestF, shpCount,
                                                                         shpLib.DBFGetFieldCount(dOst),
