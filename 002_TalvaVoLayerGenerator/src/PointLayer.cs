@@ -128,8 +128,10 @@ namespace TalvaVo.LayerGenerator
 
             if (destLayerName == "OD_PKT")
                 t = GetRecordsFromQuery(obreb == -1 ? query : string.Format(Querys.SELECT_COMP_DSC_ACCESS_OBREB, obreb));
-            if (destLayerName == "OW_PKT")
+            else if (destLayerName == "OW_PKT")
                 t = GetRecordsFromQuery(obreb == -1 ? query : string.Format(Querys.SELECT_SUBC_DSC_ACCESS_OBREB, obreb));
+            else
+                t = GetRecordsFromQuery(query);
 
             // An empty or missing first result stops the run before any file is created. The
             // logged query is query, even when the obreb variant was used.
@@ -780,11 +782,10 @@ namespace TalvaVo.LayerGenerator
                 // Only records whose part 6 from GetStringDataAt is blank are taken for this
                 // layer. The OW_PKT processing takes the opposite set, where parts 6 and 7 are
                 // both present.
-                if (GetStringDataAt(adresFor, 6, "-").Trim().Length == 0)
+                if (adresFor.Length >= 18 && GetStringDataAt(adresFor, 6, "-").Trim().Length == 0)
                 {
-                    // Lookup uses only the first 18 characters of ADR_FOR. Substring throws if the
-                    // stored value is shorter than that. A quote inside the address would also
-                    // break the Select filter expression.
+                    // Lookup uses only the first 18 characters of ADR_FOR; shorter values are skipped
+                    // above. A quote inside the address would break the Select filter expression.
                     adresFindRow = t.Select(string.Format("ADRES = '{0}'", adresFor.Substring(0, 18)));
                     if (adresFindRow != null && adresFindRow.Length > 0 && !adresFindRow[0].IsNull(0))
                         intIdcell = int.Parse(adresFindRow[0].ItemArray[0].ToString(), NumberStyles.Number);
@@ -819,6 +820,7 @@ namespace TalvaVo.LayerGenerator
                     // G_M comes from the second result set, keyed on the same 18-character
                     // address. It is written as text with two decimals, for example 3.456 becomes
                     // "3.46".
+                    x = 0.0;
                     adresFindRow2 = t2.Select(string.Format("ADRES = '{0}'", adresFor.Substring(0, 18)));
                     if (adresFindRow2 != null && adresFindRow2.Length > 0 && !adresFindRow2[0].IsNull(1))
                         x = double.Parse(adresFindRow2[0].ItemArray[1].ToString(), NumberStyles.Number);
