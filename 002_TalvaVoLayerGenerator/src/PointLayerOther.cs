@@ -293,7 +293,7 @@ namespace TalvaVo.LayerGenerator
                 // Only addresses whose segment 6 is empty get a point. The lookup then uses the
                 // first 18 characters of the address, so ADR_LES values shorter than that cannot
                 // be matched this way.
-                if (GetStringDataAt(adres, 6, "-").Trim().Length == 0)
+                if (adres.Length >= 18 && GetStringDataAt(adres, 6, "-").Trim().Length == 0)
                 {
                     // Column 0 of the first matching row is the record id. If there is no match or
                     // it is null, pnRecordI stays -1 and the area is skipped.
@@ -321,13 +321,14 @@ namespace TalvaVo.LayerGenerator
                     shpLib.DBFWriteIntegerAttribute(destDBF, countProc, 0, countProc);
                     shpLib.DBFWriteIntegerAttribute(destDBF, countProc, 1, pnRecordI);
                     shpLib.DBFWriteStringAttribute(destDBF, countProc, 2, GetStringDataAt(adres, 5, "-").Trim());
+                    gepTaks = 0.0;
                     subrow2 = t2.Select(string.Format("ADRES = '{0}'", adres.Substring(0, 18)));
                     if (subrow2 != null && subrow2.Length != 0)
                     {
                         if (!subrow2[0].IsNull(1))
                         {
                             // gepTaks is set only when t2 has a non-null column 1 for this
-                            // address. Otherwise the value from the previous written area is kept.
+                            // address. Otherwise it stays 0.00, because it is reset for each area.
                             gepTaks = Double.Parse(subrow2[0].ItemArray[1].ToString(), System.Globalization.NumberStyles.Number);
                         }
                     }
