@@ -158,6 +158,9 @@ namespace TalvaVo.LayerGenerator
 			{
 				result = 0;
 				Logger.Error("Błąd dzielenia multipartów");
+				this.DeleteLayer(tmpFile2);
+				this.DeleteLayer(tmpFile1);
+				return false;
 			}
 
 			this.DeleteLayer(tmpFile2);
@@ -167,8 +170,8 @@ namespace TalvaVo.LayerGenerator
 			if (LayerCreateProgressChange != null)
 				LayerCreateProgressChange(this, progress);
 
-			// Only the stage 3 outcome decides the return value, because result is overwritten
-			// here; a stage 2 failure is logged but not returned.
+			// Stage 2 has succeeded here, so the stage 3 outcome decides the return value; a
+			// stage 2 failure has already returned false.
 			if (JoinClosestPolygons(tmpFile1, layerName))
 			{
 				result = 1;
