@@ -193,7 +193,7 @@ namespace TalvaVo.LayerGenerator
 							excess -= polyArea;
 							polys[index].Pow = 0.0;
 						}
-						if (excess <= 0.0)
+						if (excess <= 0.0 || index >= polys.Count - 1)
 						{
 							break;
 						}
@@ -755,7 +755,7 @@ namespace TalvaVo.LayerGenerator
 								cutWidth = max_szer2;
 								forceWidthCriteria = false;
 							}
-							if (Geom.GetSHPArea(wydzBl) / 10000.0 < cutArea)
+							if (Geom.GetSHPArea(wydzBl) / 10000.0 < cutArea || cutLineLen < shift)
 							{
 								shpLib.SHPWriteObject(tempShp, -1, wydzBl);
 								shpLib.DBFWriteIntegerAttribute(tempDbf, recordNo, 0, id_ob);
@@ -892,6 +892,7 @@ namespace TalvaVo.LayerGenerator
 						}
 						found = null;
 					}
+					Array.Resize<SHPObjectExt>(ref rebPolys, rebCount);
 					PredicateStringFinderComparer = nr_ost.ToString() + "@" + nr_ost_add.ToString() + "@" + nr_obr.ToString();
 					found = Array.FindAll<SHPObjectExt>(ostPolys, new Predicate<SHPObjectExt>(PredicateStringFinder));
 					if (found != null && found.Length > 0)
@@ -1012,7 +1013,7 @@ namespace TalvaVo.LayerGenerator
 								forceWidthCriteria2 = false;
 								firstCut = false;
 							}
-							if (Geom.GetSHPArea(wydzBl) / 10000.0 < cutArea)
+							if (Geom.GetSHPArea(wydzBl) / 10000.0 < cutArea || cutLineLen < shift)
 							{
 								if (wydzBl == null)
 								{
@@ -1680,6 +1681,15 @@ namespace TalvaVo.LayerGenerator
 							recordNo++;
 						}
 					}
+					else
+					{
+						shpLib.SHPWriteObject(tempShp, -1, shape);
+						RewriteDBFRecord(wydzBlDbf, tempDbf, i, recordNo);
+						shpLib.DBFWriteIntegerAttribute(tempDbf, recordNo, blFieldCount, 0);
+						shpLib.DBFWriteIntegerAttribute(tempDbf, recordNo, blFieldCount + 1, 1);
+						shpLib.DBFWriteStringAttribute(tempDbf, recordNo, blFieldCount + 2, "POW");
+						recordNo++;
+					}
 				}
 				string[] rebnie = rebnia.Split(new char[]
 				{
@@ -1803,6 +1813,20 @@ namespace TalvaVo.LayerGenerator
 							GC.Collect();
 							GC.WaitForPendingFinalizers();
 						}
+						else
+						{
+							if (shape == null)
+							{
+								break;
+							}
+							shpLib.SHPWriteObject(tempShp, -1, shape);
+							RewriteDBFRecord(wydzBlDbf, tempDbf, i, recordNo);
+							shpLib.DBFWriteIntegerAttribute(tempDbf, recordNo, blFieldCount, 0);
+							shpLib.DBFWriteIntegerAttribute(tempDbf, recordNo, blFieldCount + 1, partNo++);
+							shpLib.DBFWriteStringAttribute(tempDbf, recordNo, blFieldCount + 2, "POW");
+							recordNo++;
+							break;
+						}
 						isPowMet = true;
 					}
 				}
@@ -1825,6 +1849,7 @@ namespace TalvaVo.LayerGenerator
 								rebPolys[rebCount++] = found[0];
 							}
 						}
+						Array.Resize<SHPObjectExt>(ref rebPolys, rebCount);
 						found = null;
 					}
 					rebRows = null;
