@@ -192,7 +192,7 @@ namespace TalvaVo.LayerGenerator
 			}
 			shpLib.DBFAddField(newDBF2, "ID_OB", DBFFieldType.FTInteger, 10, 0);
 			shpLib.DBFAddField(newDBF2, "ADR_FOR", DBFFieldType.FTString, 50, 0);
-			shpLib.DBFAddField(newDBF2, "NR_DZ", DBFFieldType.FTInteger, 1, 0);
+			shpLib.DBFAddField(newDBF2, "NR_DZ", DBFFieldType.FTInteger, 10, 0);
 			
 			// The temporary files already exist at this point, so all four handles are closed
 			// before returning.
