@@ -14,7 +14,7 @@ namespace TalvaVo.LayerGenerator
         public static string SELECT_SUBAREA_ACCESS =
             "SELECT f_arodes.arodes_int_num, f_arodes.TEMP_ADRESS_FOREST AS ADRESS_FOREST " +
             "FROM f_arodes " +
-            "WHERE f_arodes.TEMP_ACT_ADRESS AND f_arodes.arodes_typ_cd='WYDZIEL'";
+            "WHERE f_arodes.TEMP_ACT_ADRESS AND f_arodes.arodes_typ_cd='WYDZIEL  '";
 
         /// <summary>
         /// Same as SELECT_SUBAREA_ACCESS but keeps only addresses whose 7th character equals the
@@ -24,7 +24,7 @@ namespace TalvaVo.LayerGenerator
         public static string SELECT_SUBAREA_ACCESS_OBREB =
             "SELECT f_arodes.arodes_int_num, f_arodes.TEMP_ADRESS_FOREST AS ADRESS_FOREST " +
             "FROM f_arodes " +
-            "WHERE f_arodes.TEMP_ACT_ADRESS AND f_arodes.arodes_typ_cd='WYDZIEL' AND MID(f_arodes.TEMP_ADRESS_FOREST, 7, 1)='{0}'";
+            "WHERE f_arodes.TEMP_ACT_ADRESS AND f_arodes.arodes_typ_cd='WYDZIEL  ' AND MID(f_arodes.TEMP_ADRESS_FOREST, 7, 1)='{0}'";
 
         public static string SELECT_COMPARTM_ACCESS =
             "SELECT f_arodes.arodes_int_num, f_arodes.TEMP_ADRESS_FOREST AS ADRES FROM f_arodes " +
