@@ -111,12 +111,14 @@ namespace TalvaVo.MapLegend.Control
                 isChangedVar = true;
             }
 
-            // The saved font takes family and style from the dialog but size from numUDHeight. For
+            // The saved font takes family and style from the dialog but size from numUDHeight, or
+            // from the dialog font when the spinner is zero. For
             // example, Arial 10 Bold in the dialog with 14 in the spinner saves Arial 14 Bold.
-            if ((labelRenderer.Font != fontDlgLabel.Font) || (labelRenderer.Font.Size != (float)numUDHeight.Value))
+            float fontSize = (numUDHeight.Value > 0) ? (float)numUDHeight.Value : fontDlgLabel.Font.Size;
+            if ((labelRenderer.Font != fontDlgLabel.Font) || (labelRenderer.Font.Size != fontSize))
             {
                 labelRenderer.Font = new Font(fontDlgLabel.Font.FontFamily.Name,
-                                              (float)numUDHeight.Value,
+                                              fontSize,
                                               fontDlgLabel.Font.Style);
               
                 isChangedVar = true;
@@ -166,9 +168,10 @@ namespace TalvaVo.MapLegend.Control
             RendererEditor.FillComboWithFields(vectorLayer.Fields, cboImgLabelField, false);
             // Entry 0 of the combo stands for no field, so FieldIndex -1 selects entry 0 and field
             // 2 selects entry 3. Changing the selection runs
-            // cboImgLabelField_SelectedIndexChanged, which can change chkShowLabels after it was
-            // set above.
+            // cboImgLabelField_SelectedIndexChanged, which can change chkShowLabels, so it is set
+            // again afterwards.
             cboImgLabelField.SelectedIndex = labelRenderer.FieldIndex + 1;
+            chkShowLabels.Checked = labelRenderer.RendererEnabled;
             fontDlgLabel.Font = labelRenderer.Font;
             // The preview shows family and style at the fixed testCharFontSize, not at the chosen
             // height.
