@@ -50,6 +50,7 @@ namespace TalvaVo.MapLegend.Control
 		private int mouseDeltaVar;
 		private int mouseXVar;
 		private int mouseYVar;
+		private bool visibilityToggledVar;
 
 
 		#endregion
@@ -797,6 +798,7 @@ namespace TalvaVo.MapLegend.Control
 			mouseDeltaVar = e.Delta;			
 			mouseXVar = e.X;
 			mouseYVar = e.Y;
+			visibilityToggledVar = false;
 		}
 		/// <summary>
 		/// Handles the AfterSelect event of the mapLegendTree control.
@@ -833,6 +835,7 @@ namespace TalvaVo.MapLegend.Control
 							short layerIndex = SelectedLayerIndex(lMapLegendTreeNode);
 							if(layerIndex >= 0)
 							{
+								visibilityToggledVar = true;
 								mapLegendLayersVar[layerIndex].Visible = 
 									!mapLegendLayersVar[layerIndex].Visible;
 
@@ -862,7 +865,7 @@ namespace TalvaVo.MapLegend.Control
 			MapLegendTreeNode lMapLegendTreeNode = 
 				(MapLegendTreeNode)mapLegendTreeVar.SelectedNode;
 
-			if(lMapLegendTreeNode != null)
+			if(lMapLegendTreeNode != null && !visibilityToggledVar)
 			{
 				switch(lMapLegendTreeNode.LegendNodeType)
 				{
