@@ -154,7 +154,7 @@ namespace TalvaVo.MapLegend.Control
                 else if (rangeNode.Name.IndexOf("-") >= 0)
                 {
 
-                    break_s =  rangeNode.Name.Substring(rangeNode.Name.IndexOf("-") + 1);
+                    break_s =  rangeNode.Name.Substring(rangeNode.Name.IndexOf("-", 1) + 1);
 
                 }
 
