@@ -462,7 +462,7 @@ namespace TalvaVo.MapLegend.Core
         public string ToXmlString()
         {
             StringBuilder xmlBuilder = new StringBuilder();
-            xmlBuilder.AppendFormat("<Value Name=\"{0}\" Value=\"{1}\">\n", valueNameVar, valueValueVar);
+            xmlBuilder.AppendFormat("<Value Name=\"{0}\" Value=\"{1}\">\n", System.Security.SecurityElement.Escape(valueNameVar), System.Security.SecurityElement.Escape(valueValueVar));
             // Symbol must be set before saving, or this throws NullReferenceException.
             xmlBuilder.Append(valueSymbolVar.ToXmlString());
             xmlBuilder.Append("</Value>\n");
