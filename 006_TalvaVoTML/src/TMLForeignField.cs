@@ -22,7 +22,7 @@ namespace TalvaVo.TML
         private static extern int TMLForeignFieldAddValueAsAnsi(IntPtr fieldPtr, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] relatedValue, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U1)] byte[] valueStr);
 
         [DllImport("tmldll.dll")]
-        private static extern int TMLForeignFieldAddValuesAsAnsi(IntPtr fieldPtr, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPArray)] byte[][] relatedValues, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPArray)] byte[][] values, Int32 count);
+        private static extern int TMLForeignFieldAddValuesAsAnsi(IntPtr fieldPtr, IntPtr[] relatedValues, IntPtr[] values, Int32 count);
 
         [DllImport("tmldll.dll", CharSet = CharSet.Unicode)]
         private static extern int TMLForeignFieldClearValues(IntPtr fieldPtr);
@@ -121,7 +121,25 @@ namespace TalvaVo.TML
                 valuesBytes[i] = this.VectorLayer.EncodeStringToBytes(values[i]);
             }
 
-            Int32 result = TMLForeignFieldAddValuesAsAnsi(this.FieldPtr, relatedValuesBytes, valuesBytes, count);
+            GCHandle[] handles = new GCHandle[2 * count];
+            IntPtr[] relatedValuePtrs = new IntPtr[count];
+            IntPtr[] valuePtrs = new IntPtr[count];
+            Int32 result;
+            try {
+                for (Int32 i = 0; i < count; i++) {
+                    handles[2 * i] = GCHandle.Alloc(relatedValuesBytes[i], GCHandleType.Pinned);
+                    relatedValuePtrs[i] = handles[2 * i].AddrOfPinnedObject();
+                    handles[2 * i + 1] = GCHandle.Alloc(valuesBytes[i], GCHandleType.Pinned);
+                    valuePtrs[i] = handles[2 * i + 1].AddrOfPinnedObject();
+                }
+                result = TMLForeignFieldAddValuesAsAnsi(this.FieldPtr, relatedValuePtrs, valuePtrs, count);
+            } finally {
+                foreach (GCHandle handle in handles) {
+                    if (handle.IsAllocated) {
+                        handle.Free();
+                    }
+                }
+            }
             // The cache is reset whether or not the native batch succeeded.
             m_relatedValuesCache = new string[0];
             if (result != 0) {
