@@ -657,10 +657,10 @@ namespace TalvaVo.TML
 
         public string ReadStringAttributeAsAnsi(int recordIndex, int fieldIndex, int bufferLength)
         {
-            // The buffer is always 255 bytes and 255 is passed to the native call, so the
-            // bufferLength argument of this overload is not used.
-            byte[] buffer = new byte[256 - 1];
-            ReadStringAttributeAsAnsi(recordIndex, fieldIndex, buffer, 256 - 1);
+            // The buffer holds bufferLength bytes and the same length is passed to the native
+            // call.
+            byte[] buffer = new byte[bufferLength];
+            ReadStringAttributeAsAnsi(recordIndex, fieldIndex, buffer, bufferLength);
             return EncodeBytesToString(buffer);
         }
 
