@@ -174,7 +174,7 @@ namespace TalvaVo.TML.Windows.Forms
 				}
 			}
 
-		    iconFilePathComboBox.SelectedItem = filePath;
+		    iconFilePathComboBox.SelectedItem = iconFilePathHTab[key];
 		}
 
 		private bool UpdateIconSymbol() {
@@ -187,8 +187,6 @@ namespace TalvaVo.TML.Windows.Forms
 					string iconFilePath = (string)iconFilePathComboBox.SelectedItem;
 
 					// Update properties:
-					iconSymbol.IconFilePath = iconFilePath;
-
 					if (iconFilePath.Length == 0) {
 						iconSymbol.HBitmap = IntPtr.Zero;
 					}
@@ -206,6 +204,7 @@ namespace TalvaVo.TML.Windows.Forms
 					    }
 					}
 
+					iconSymbol.IconFilePath = iconFilePath;
 					return true;
 				}
 				catch(Exception ex) {
