@@ -110,6 +110,8 @@ namespace TalvaVo.TML.Windows.Forms
             // An empty field name turns labels off.
             this.showLabelCheckBox.Checked = fieldName.Length > 0;
             this.newRenderer = true;
+            this.rendererGroupBox.Enabled = true;
+            this.okButton.Enabled = true;
         }
 
         private void FillLayerFields()
@@ -192,9 +194,10 @@ namespace TalvaVo.TML.Windows.Forms
                 }
             }
 
-            // Editing and OK are enabled only when the layer exists and already has a renderer.
+            // Editing and OK are enabled only when the layer exists and already has a renderer;
+            // CreateLabelRenderer enables them for a new one. Creating a renderer needs only the layer.
             this.rendererGroupBox.Enabled = enabled;
-            this.createNewRendererButton.Enabled = enabled;
+            this.createNewRendererButton.Enabled = this.vectorLayer != null;
             this.okButton.Enabled = enabled;
         }
 
