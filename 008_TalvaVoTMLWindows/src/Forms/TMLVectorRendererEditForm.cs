@@ -163,9 +163,9 @@ namespace TalvaVo.TML.Windows.Forms
 					}
 					else
 					{
-						// The last range ends at 2*max instead of max, so the maximum value itself
+						// The last range ends at max + |max| instead of max, so the maximum value itself
 						// falls inside it.
-						symbol = rangeRenderer.AddSymbol((min + (d * (i - 1)) / rangesCount), (2 * max), symbolType) as TMLLineSymbol;
+						symbol = rangeRenderer.AddSymbol((min + (d * (i - 1)) / rangesCount), (max + Math.Abs(max)), symbolType) as TMLLineSymbol;
 					}
 					// Gray level rises with the range index: with 5 ranges it goes 89, 115, 140,
 					// 166, 192, staying inside 64..192.
