@@ -101,6 +101,8 @@ namespace TalvaVo.TML.Windows
 		/// </summary>
 		private void ClearMoveShapes()
 		{
+			moveX = 0;
+			moveY = 0;
 			if (moveList.Count > 0)
 			{
 				lock (this)
