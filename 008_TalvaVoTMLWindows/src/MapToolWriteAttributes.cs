@@ -10,9 +10,13 @@ namespace TalvaVo.TML.Windows
 
 		public MapToolWriteAttributes(TMLMapView mapView) : base(mapView)
 		{
-			// This assumes an active layer exists when the tool is built, since its selection is
-			// cleared here.
-			this.mapView.Map.GetActiveLayer().ClearSelection();
+			// The active layer's selection, if any layer is active, is cleared when the tool is
+			// built.
+			TMLVectorLayerBase activeLayer = this.mapView.Map.GetActiveLayer();
+			if (activeLayer != null)
+			{
+				activeLayer.ClearSelection();
+			}
 		}
 
 		protected override bool AfterMouseUp(Point mouseUp)
@@ -33,8 +37,13 @@ namespace TalvaVo.TML.Windows
 				return false;
 			}
 
+			// Only shapefile layers can be written; other layer types are ignored.
+			if (!(vectorLayer is TMLVectorLayerShapefile))
+			{
+				return false;
+			}
+
 			mapView.FlashShape(shape, Color.LightPink, 200);
-			// The cast requires a shapefile layer; any other layer type throws here.
 			MapToolWriteAttributesEventArgs writeAttributesArgs = new MapToolWriteAttributesEventArgs((TMLVectorLayerShapefile)vectorLayer, activeShapeIndex);
 
 			if (MapToolWriteAttributesEventQuery != null)
