@@ -113,9 +113,10 @@ namespace CuttingDesigner
 
 			try
 			{
-				// A non-negative nrOst limits the run to one compartment group: inputs are cut
-				// down to that group, and results are merged into the existing output by NR_OST.
-				if (nrOst >= 0)
+				// A non-negative nrOst, with ost_lin on the map as the dialog requires, limits the run
+				// to one compartment group: inputs are cut down to that group, and results are merged
+				// into the existing output by NR_OST.
+				if (nrOst >= 0 && FindLayer("ost_lin.shp").Length > 0)
 				{
 					TMLVectorLayerShapefile tmlOstPol = FindMapLayer(inputLayerOstPol);
 					TMLVectorLayerShapefile tmlOddzPol = FindMapLayer(inputLayerOddzPol);
