@@ -121,9 +121,9 @@ namespace CuttingDesigner
 				TMLVectorLayerShapefile tmlOddzPol = FindMapLayer("oddz_pol.shp");
 				TMLVectorLayerShapefile tmlPasZreb = FindMapLayer("pas_zreb.shp");
 
-				// The group-limited path needs both oddz_pol and pas_zreb on the map; otherwise
+				// The group-limited path needs oddz_pol, pas_zreb and dzial_zr on the map; otherwise
 				// the whole chosen input layer is processed.
-				if (nrOst >= 0 && tmlOddzPol != null && tmlPasZreb != null)
+				if (nrOst >= 0 && tmlOddzPol != null && tmlPasZreb != null && FindLayer("dzial_zr.shp").Length > 0)
 				{
 					#region Utworzenie tymczasowej pasZreb tylko z oddziałami odnalezionymi w wybranym ostępie
 					List<string> odzList = getOdzInOst(tmlOddzPol, nrOst);
