@@ -135,6 +135,40 @@ public class MapControlsTests : IDisposable
     }
 
     [Fact]
+    public void LegendIconClickTogglesLayerVisibilityOnce()
+    {
+        // Jedno kliknięcie ikony widoczności niezaznaczonej warstwy: zaznacza węzeł i raz przełącza widoczność.
+        TreeView tree = legend.Controls.OfType<TreeView>().Single();
+        int raised = 0;
+        legend.LayerVisibleChanged += (s, e) => raised++;
+        Rectangle node = tree.Nodes[0].Bounds;
+        MouseEventArgs icon = new MouseEventArgs(MouseButtons.Left, 1, node.Left - 24, node.Top + 7, 0);
+        Raise(tree, "OnMouseDown", icon);
+        Raise(tree, "OnMouseUp", icon);
+        Raise(tree, "OnClick", EventArgs.Empty);
+        Assert.Equal(new object[] { false, false, 1 }, new object[] { legend.Layers[0].Visible, layer.GetVisible(), raised });
+    }
+
+    [Fact]
+    public void MoveToolSecondDragMovesShapeOnlyByItsOwnOffset()
+    {
+        // Narzędzie przesuwania zaznaczonego kształtu: dwa przeciągnięcia (20 i 10 pikseli w prawo), każde zapisane.
+        mapView.Map.SetActiveLayerIndex(0);
+        double xMin = layer.GetShape(0).Extent.XMin;
+        double pixel = mapView.Map.ScreenToRealPoint(1, 0).X - mapView.Map.ScreenToRealPoint(0, 0).X;
+        MapToolEditMoveObject tool = new MapToolEditMoveObject(mapView);
+        foreach (int dx in new[] { 20, 10 })
+        {
+            layer.AddSelection(0);
+            tool.MouseDown(new Point(300, 200));
+            tool.MouseMove(new Point(300 + dx, 200));
+            tool.MouseUp(new Point(300 + dx, 200));
+            Assert.True(tool.SaveChanges());
+        }
+        Assert.Equal(xMin + 30 * pixel, layer.GetShape(0).Extent.XMin, 3);
+    }
+
+    [Fact]
     public void ToolBarPanZoomInAndFullExtentChangeMapExtent()
     {
         TMLRectangle full = mapView.MapExtent;
