@@ -112,8 +112,8 @@ namespace TalvaVo.MapLegend.Control
             }
 
             // The saved font takes family and style from the dialog but size from numUDHeight, or
-            // from the dialog font when the spinner is zero. For
-            // example, Arial 10 Bold in the dialog with 14 in the spinner saves Arial 14 Bold.
+            // from the dialog font when the spinner is zero. For example, Arial 10 Bold in the dialog
+            // with 14 in the spinner saves Arial 14 Bold.
             float fontSize = (numUDHeight.Value > 0) ? (float)numUDHeight.Value : fontDlgLabel.Font.Size;
             if ((labelRenderer.Font != fontDlgLabel.Font) || (labelRenderer.Font.Size != fontSize))
             {
