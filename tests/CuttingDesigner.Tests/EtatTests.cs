@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using CuttingDesigner;
 using CuttingDesigner.Controls;
 using CuttingDesigner.Forms;
 using TalvaVo.ShpLib;
@@ -73,6 +75,17 @@ public class EtatTests : IClassFixture<CuttingDesignerChain>
             etat.RedrawRefresh();
             Assert.Equal(new object[] { 3, 18.0, 2080 }, new[] { PanelRow(etat, "GZ")["LICZBA"], PanelRow(etat, "GZ")["POW"], PanelRow(etat, "GZ")["ZAPAS"] });
             Assert.Equal(0.0, PanelRow(etat, "O")["POW"]);
+
+            // "Nabierz etat" okna głównego (MakeEtatAll, potem RedrawRefresh w etatAllEnd) na tym panelu:
+            // pierwsze pasy 13/1 i 21/1 (13,04 ha), krok GZ do etatu 20 ha dokłada 21/2
+            PanelRow(etat, "GZ")["ETAT"] = 20.0;
+            using (MainForm form = new MainForm())
+            {
+                typeof(MainForm).GetField("etatControler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, etat);
+                typeof(MainForm).GetMethod("MakeEtatAll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[3]);
+            }
+            etat.RedrawRefresh();
+            Assert.Equal(new object[] { 3, 18.0, 2080 }, new[] { PanelRow(etat, "GZ")["LICZBA"], PanelRow(etat, "GZ")["POW"], PanelRow(etat, "GZ")["ZAPAS"] });
 
             etat.ClearAllPasZreb();
             Assert.Equal("", Plan(layer));

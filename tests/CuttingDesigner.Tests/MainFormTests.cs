@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CuttingDesigner;
 using CuttingDesigner.Forms;
@@ -191,6 +192,30 @@ public class MainFormTests : IDisposable
     }
 
     [Fact]
+    public void DerivedLayersFromDatabaseSkipPlainPolygonAndKeepAttributesOnTheirShapes()
+    {
+        // Wydzielenie 11 jako POLYGON (kreator bierze tylko MULTIPOLYGON); zapis wszystkich wierszy
+        // zachowuje kolejność odczytu, więc pominięty wiersz jest czytany pierwszy
+        string geom = (string)db.Connection.ExecuteScalar("SELECT SUBAREA_GEOM FROM G_SUBAREA WHERE ARODES_INT_NUM = 11");
+        string update = "UPDATE G_SUBAREA SET SUBAREA_GEOM = CASE WHEN ARODES_INT_NUM = 11 THEN '{0}' ELSE SUBAREA_GEOM END";
+        db.Connection.ExecuteNonQuery(string.Format(update, geom.Replace("MULTIPOLYGON (((", "POLYGON ((").Replace(")))", "))")));
+        try
+        {
+            Start();
+            GenerateDerivedLayers();
+            TMLVectorLayerBase wydzPol = Layer("wydz_pol.shp");
+            int idOb = wydzPol.FindFieldIndex("ID_OB"), id = wydzPol.FindFieldIndex("ID_ADRES");
+            IEnumerable<int> shapes = Enumerable.Range(0, wydzPol.GetShapesCount());
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, shapes.Select(i => wydzPol.ReadIntegerAttribute(i, idOb)));
+            Assert.Equal(new[] { 12, 13, 21, 22, 23 }, shapes.Select(i => wydzPol.ReadIntegerAttribute(i, id)).OrderBy(i => i));
+        }
+        finally
+        {
+            db.Connection.ExecuteNonQuery(string.Format(update, geom));
+        }
+    }
+
+    [Fact]
     public void WizardAfterOstepStripMenuReplacesItsLayers()
     {
         Start();
@@ -256,6 +281,21 @@ public class MainFormTests : IDisposable
         oddzPol.GetShape(shape).GetExtent(out xMin, out yMin, out xMax, out yMax);
         TMLRectangle view = Map.GetExtent();
         Assert.Equal((xMin + xMax) / 2, view.Center.X, 0);
+    }
+
+    [Fact]
+    public void ChosenForestDistrictSurvivesReactivation()
+    {
+        using (ForestDistrictForm dialog = new ForestDistrictForm())
+        {
+            dialog.AddForestDistrict("01-23-1");
+            dialog.AddForestDistrict("01-23-2");
+            dialog.Show();
+            FirstList(dialog).SelectedIndex = 1;
+            // okno wyboru obrębu znów aktywne (np. po przełączeniu z innego okna)
+            typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { EventArgs.Empty });
+            Assert.Equal("01-23-2", dialog.ForestDistrict);
+        }
     }
 
     [Fact]
