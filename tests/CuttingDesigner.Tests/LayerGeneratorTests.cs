@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using TalvaVo.DBManager;
 using TalvaVo.LayerGenerator;
 using TalvaVo.ShpLib;
@@ -112,6 +113,18 @@ public class LayerGeneratorTests : IDisposable
         Assert.Equal(8.0, double.Parse(pas[0]["POW"]) + recut.Where(r => r["ID_ADRES"] == "11").Sum(r => double.Parse(r["POW"])), 2);
         Assert.Equal("2", recut[0]["NR_DZ"]);
 
+        // Blok 0 z podblokiem (0,76 ha) mniejszym niż pas 4 ha: żadne cięcie nie wychodzi, blok idzie w całości
+        var small = Task.Run(() => lg.Recut_PasZreb(Shape("wydz_bl.shp", 0), Shape("pas_zreb.shp", 2), Shape("ost_lin.shp", 0),
+            0, 1, 1, 4, 90, 1, 1, "IIA", 4, 90, false, 1, P("ost_lin.shp"), P("wydz_reb.shp"), P("ost_pol.shp"), P("pas_zreb.shp"), null, P("recut.shp"), false, "", P("wydz_bl_r.dbf")));
+        Assert.True(small.Wait(TimeSpan.FromSeconds(20)), "Recut_PasZreb nie skończył się w 20 s");
+        Assert.True(small.Result);
+        Assert.Equal(160000, Read("recut.shp").Sum(r => Area(r)), 0);
+
+        // Wszystkie pasy bloku 0 zostają: nowym pasom nie zostaje nic z POW1
+        Assert.True(lg.Recut_PasZreb(Shape("wydz_bl.shp", 0), Shape("wydz_bl.shp", 0), Shape("ost_lin.shp", 0), 0, 1, 1, 4, 90, 1, 1, "IIA", 4, 90, false, 1,
+            P("ost_lin.shp"), P("wydz_reb.shp"), P("ost_pol.shp"), P("pas_zreb.shp"), new[] { 0, 1, 2, 3, 4, 5 }, P("recut.shp"), false, "", P("wydz_bl_r.dbf")));
+        Assert.All(Read("recut.shp"), r => Assert.Equal("0.00", r["POW"]));
+
         // Połączenie bloku 1 z blokiem 0 w indeksie wydzieleń
         Assert.True(lg.UpdateWydzBlR(P("wydz_bl_r.dbf"), new[] { 1 }, 0));
         Assert.Equal(new[] { "0:0", "0:1", "0:3", "0:4" }, Read("wydz_bl_r.dbf").Select(r => r["ID_OB"] + ":" + r["ID_WYDZ"]));
@@ -132,6 +145,26 @@ public class LayerGeneratorTests : IDisposable
     public void OddzPolOfDistrictWithoutStandsFails()
     {
         Assert.Throws<LayerGeneratorException>(() => lg.MakeOddz_Pol(P("o_podst.shp"), P("oddz_pol.shp"), 2));
+    }
+
+    [Fact]
+    public void OdPktSkipsShortAddresses()
+    {
+        // Adres krótszy niż 18 znaków (op_loc, potem ADR_LES w oddz_pol) nie daje punktu; pozostałe tak
+        DBFHandle dbf = shpLib.DBFOpen(P("op_loc.dbf"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+        shpLib.DBFWriteStringAttribute(dbf, 8, 0, "01-23-1");
+        shpLib.DBFWriteDoubleAttribute(dbf, 8, 1, 500300);
+        shpLib.DBFWriteDoubleAttribute(dbf, 8, 2, 600350);
+        shpLib.DBFClose(dbf);
+        Assert.True(lg.MakeOd_Pkt(P("op_loc.dbf"), P("od_pkt.shp"), 1));
+        Assert.Equal(new[] { "10", "20" }, Read("od_pkt.shp").Select(r => r["ID_ADRES"]));
+
+        Assert.True(lg.MakeOddz_Pol(P("o_podst.shp"), P("oddz_pol.shp"), 1));
+        dbf = shpLib.DBFOpen(P("oddz_pol.shp"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+        shpLib.DBFWriteStringAttribute(dbf, 1, 2, "01-23-1");
+        shpLib.DBFClose(dbf);
+        Assert.True(lg.MakeOd_Pkt_FromOddz(P("oddz_pol.shp"), P("od_pkt.shp")));
+        Assert.Equal(new[] { "10" }, Read("od_pkt.shp").Select(r => r["ID_ADRES"]));
     }
 
     private string P(string name)
