@@ -43,7 +43,7 @@ public class LayerGeneratorTests : IDisposable
     [Fact]
     public void ChainBuildsEveryDerivedLayer()
     {
-        // W1: wydzielenia, oddziały i ich opisy
+        // Warstwy pochodne: wydzielenia, oddziały i ich opisy
         Assert.True(lg.MakeWydz_Pol(P("o_podst.shp"), P("wydz_pol.shp"), 1));
         var wydz = Read("wydz_pol.shp");
         Assert.Equal(Read("o_podst.shp").Select(r => r["ADR_FOR"]), wydz.Select(r => r["ADR_LES"]).OrderBy(a => a));
@@ -67,7 +67,7 @@ public class LayerGeneratorTests : IDisposable
         foreach (string pkt in new[] { "od_pkt.shp", "c/od_pkt.shp" })
             Assert.Equal(new[] { "10", "20" }, Read(pkt).Select(r => r["ID_ADRES"]));
 
-        // W2, W3: ostępy i kierunki cięć
+        // Ostępy i kierunki cięć
         Assert.True(lg.MakeOst_Pol(P("oddz_pol.shp"), P("ost_pol.shp")));
         var ost = Read("ost_pol.shp").Single();
         Assert.Equal(new[] { "1", "1", "1" }, new[] { ost["NR_OST"], ost["NR_OBR"], ost["NR_OST_ADD"] });
@@ -75,14 +75,14 @@ public class LayerGeneratorTests : IDisposable
         Assert.True(lg.MakeOst_Lin_Automatic(P("ost_pol.shp"), P("oddz_pol.shp"), P("ost_lin.shp"), 20000));
         Assert.Equal("1", Read("ost_lin.shp").Single()["NR_OST"]);
 
-        // W5: bloki z wydzieleń O i P stykających się bokiem
+        // Bloki z wydzieleń O i P stykających się bokiem
         WriteWydzReb(new[] { "O", "P", "r", "O", "P", "r" });
         Assert.True(lg.MakeWydz_Bl(P("wydz_reb.shp"), P("ost_pol.shp"), P("wydz_bl.shp"), 10));
         var bl = Read("wydz_bl.shp");
         Assert.Equal(new[] { 160000.0, 160000.0 }, bl.Select(r => Math.Round(Area(r), 3)));
         Assert.Equal(new[] { "0:0", "0:1", "1:3", "1:4" }, Read("wydz_bl_r.dbf").Select(r => r["ID_OB"] + ":" + r["ID_WYDZ"]));
 
-        // W6: pasy zrębowe; ich powierzchnie składają się na bloki i wydzielenia
+        // Pasy zrębowe; ich powierzchnie składają się na bloki i wydzielenia
         Assert.True(lg.MakePas_Zreb(P("wydz_bl.shp"), P("wydz_bl_r.dbf"), P("ost_lin.shp"), P("wydz_reb.shp"), P("ost_pol.shp"),
             P("pas_zreb.shp"), 1000, false, "", P("wydz_bl_red.shp")));
         var pas = Read("pas_zreb.shp");
@@ -93,7 +93,7 @@ public class LayerGeneratorTests : IDisposable
             Assert.Equal(double.Parse(g.First()["POW1"]), g.Sum(r => double.Parse(r["POW"])), 2);
         Assert.Equal(new[] { "11", "12", "21", "22" }, pas.Select(r => r["ID_ADRES"]).Distinct());
 
-        // W7: działki z pasów o STATUS=1, po ADR_FOR i NR_DZ
+        // Działki z pasów o STATUS=1, po ADR_FOR i NR_DZ
         int[] chosen = { 0, 2, 3, 6 };
         DBFHandle dbf = shpLib.DBFOpen(P("pas_zreb.shp"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
         foreach (int i in chosen)
@@ -173,7 +173,7 @@ public class LayerGeneratorTests : IDisposable
     }
 
     /// <summary>
-    /// wydz_reb.shp jak z kreatora W4 (CuttingDesignerWydzPol.createWydzReb): wydz_pol z polami planu.
+    /// wydz_reb.shp jak z kreatora wyboru drzewostanów (CuttingDesignerWydzPol.createWydzReb): wydz_pol z polami planu.
     /// </summary>
     private void WriteWydzReb(string[] status)
     {
