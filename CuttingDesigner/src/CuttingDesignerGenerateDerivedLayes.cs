@@ -252,7 +252,6 @@ namespace CuttingDesigner
             shpLib.DBFAddField(hDBFDest, "RYS", DBFFieldType.DBFInteger, 18, 0);
 
 
-            int i = 0;
             // The reader is not disposed here.
             IDataReader reader = dbManager.Connection.ExecuteReader("SELECT F_ARODES.ARODES_INT_NUM, ADRESS_FOREST, SUBAREA_GEOM FROM F_ARODES INNER JOIN G_SUBAREA ON F_ARODES.ARODES_INT_NUM = G_SUBAREA.ARODES_INT_NUM WHERE MID(f_arodes.TEMP_ADRESS_FOREST, 7, 1)= '" + forestDist.ToString() + "'");
             while (reader.Read())
@@ -260,7 +259,7 @@ namespace CuttingDesigner
                 int Id = reader.GetInt32(0);
                 string Adress = reader.GetString(1);
                 string wkt = reader.GetString(2);
-                // Only MULTIPOLYGON WKT is handled; other rows are skipped but still advance i.
+                // Only MULTIPOLYGON WKT is handled; other rows are skipped.
                 if (wkt.StartsWith("MULTIPOLYGON ("))
                 {
                     int len = wkt.Length;
@@ -282,7 +281,6 @@ namespace CuttingDesigner
                     shpLib.DBFWriteIntegerAttribute(hDBFDest, iObject, 1, Id);
                     shpLib.DBFWriteStringAttribute(hDBFDest, iObject, 2, Adress);
                 }
-                i++;
             }
 
             
