@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using TalvaVo.DBManager;
 using TalvaVo.LayerGenerator;
 using TalvaVo.ShpLib;
@@ -42,7 +43,7 @@ public class LayerGeneratorTests : IDisposable
     [Fact]
     public void ChainBuildsEveryDerivedLayer()
     {
-        // W1: wydzielenia, oddziały i ich opisy
+        // Warstwy pochodne: wydzielenia, oddziały i ich opisy
         Assert.True(lg.MakeWydz_Pol(P("o_podst.shp"), P("wydz_pol.shp"), 1));
         var wydz = Read("wydz_pol.shp");
         Assert.Equal(Read("o_podst.shp").Select(r => r["ADR_FOR"]), wydz.Select(r => r["ADR_LES"]).OrderBy(a => a));
@@ -66,7 +67,7 @@ public class LayerGeneratorTests : IDisposable
         foreach (string pkt in new[] { "od_pkt.shp", "c/od_pkt.shp" })
             Assert.Equal(new[] { "10", "20" }, Read(pkt).Select(r => r["ID_ADRES"]));
 
-        // W2, W3: ostępy i kierunki cięć
+        // Ostępy i kierunki cięć
         Assert.True(lg.MakeOst_Pol(P("oddz_pol.shp"), P("ost_pol.shp")));
         var ost = Read("ost_pol.shp").Single();
         Assert.Equal(new[] { "1", "1", "1" }, new[] { ost["NR_OST"], ost["NR_OBR"], ost["NR_OST_ADD"] });
@@ -74,14 +75,14 @@ public class LayerGeneratorTests : IDisposable
         Assert.True(lg.MakeOst_Lin_Automatic(P("ost_pol.shp"), P("oddz_pol.shp"), P("ost_lin.shp"), 20000));
         Assert.Equal("1", Read("ost_lin.shp").Single()["NR_OST"]);
 
-        // W5: bloki z wydzieleń O i P stykających się bokiem
+        // Bloki z wydzieleń O i P stykających się bokiem
         WriteWydzReb(new[] { "O", "P", "r", "O", "P", "r" });
         Assert.True(lg.MakeWydz_Bl(P("wydz_reb.shp"), P("ost_pol.shp"), P("wydz_bl.shp"), 10));
         var bl = Read("wydz_bl.shp");
         Assert.Equal(new[] { 160000.0, 160000.0 }, bl.Select(r => Math.Round(Area(r), 3)));
         Assert.Equal(new[] { "0:0", "0:1", "1:3", "1:4" }, Read("wydz_bl_r.dbf").Select(r => r["ID_OB"] + ":" + r["ID_WYDZ"]));
 
-        // W6: pasy zrębowe; ich powierzchnie składają się na bloki i wydzielenia
+        // Pasy zrębowe; ich powierzchnie składają się na bloki i wydzielenia
         Assert.True(lg.MakePas_Zreb(P("wydz_bl.shp"), P("wydz_bl_r.dbf"), P("ost_lin.shp"), P("wydz_reb.shp"), P("ost_pol.shp"),
             P("pas_zreb.shp"), 1000, false, "", P("wydz_bl_red.shp")));
         var pas = Read("pas_zreb.shp");
@@ -92,7 +93,7 @@ public class LayerGeneratorTests : IDisposable
             Assert.Equal(double.Parse(g.First()["POW1"]), g.Sum(r => double.Parse(r["POW"])), 2);
         Assert.Equal(new[] { "11", "12", "21", "22" }, pas.Select(r => r["ID_ADRES"]).Distinct());
 
-        // W7: działki z pasów o STATUS=1, po ADR_FOR i NR_DZ
+        // Działki z pasów o STATUS=1, po ADR_FOR i NR_DZ
         int[] chosen = { 0, 2, 3, 6 };
         DBFHandle dbf = shpLib.DBFOpen(P("pas_zreb.shp"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
         foreach (int i in chosen)
@@ -111,6 +112,18 @@ public class LayerGeneratorTests : IDisposable
         Assert.Equal(160000 - Area(pas[0]), recut.Sum(r => Area(r)), 0);
         Assert.Equal(8.0, double.Parse(pas[0]["POW"]) + recut.Where(r => r["ID_ADRES"] == "11").Sum(r => double.Parse(r["POW"])), 2);
         Assert.Equal("2", recut[0]["NR_DZ"]);
+
+        // Blok 0 z podblokiem (0,76 ha) mniejszym niż pas 4 ha: żadne cięcie nie wychodzi, blok idzie w całości
+        var small = Task.Run(() => lg.Recut_PasZreb(Shape("wydz_bl.shp", 0), Shape("pas_zreb.shp", 2), Shape("ost_lin.shp", 0),
+            0, 1, 1, 4, 90, 1, 1, "IIA", 4, 90, false, 1, P("ost_lin.shp"), P("wydz_reb.shp"), P("ost_pol.shp"), P("pas_zreb.shp"), null, P("recut.shp"), false, "", P("wydz_bl_r.dbf")));
+        Assert.True(small.Wait(TimeSpan.FromSeconds(20)), "Recut_PasZreb nie skończył się w 20 s");
+        Assert.True(small.Result);
+        Assert.Equal(160000, Read("recut.shp").Sum(r => Area(r)), 0);
+
+        // Wszystkie pasy bloku 0 zostają: nowym pasom nie zostaje nic z POW1
+        Assert.True(lg.Recut_PasZreb(Shape("wydz_bl.shp", 0), Shape("wydz_bl.shp", 0), Shape("ost_lin.shp", 0), 0, 1, 1, 4, 90, 1, 1, "IIA", 4, 90, false, 1,
+            P("ost_lin.shp"), P("wydz_reb.shp"), P("ost_pol.shp"), P("pas_zreb.shp"), new[] { 0, 1, 2, 3, 4, 5 }, P("recut.shp"), false, "", P("wydz_bl_r.dbf")));
+        Assert.All(Read("recut.shp"), r => Assert.Equal("0.00", r["POW"]));
 
         // Połączenie bloku 1 z blokiem 0 w indeksie wydzieleń
         Assert.True(lg.UpdateWydzBlR(P("wydz_bl_r.dbf"), new[] { 1 }, 0));
@@ -134,13 +147,33 @@ public class LayerGeneratorTests : IDisposable
         Assert.Throws<LayerGeneratorException>(() => lg.MakeOddz_Pol(P("o_podst.shp"), P("oddz_pol.shp"), 2));
     }
 
+    [Fact]
+    public void OdPktSkipsShortAddresses()
+    {
+        // Adres krótszy niż 18 znaków (op_loc, potem ADR_LES w oddz_pol) nie daje punktu; pozostałe tak
+        DBFHandle dbf = shpLib.DBFOpen(P("op_loc.dbf"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+        shpLib.DBFWriteStringAttribute(dbf, 8, 0, "01-23-1");
+        shpLib.DBFWriteDoubleAttribute(dbf, 8, 1, 500300);
+        shpLib.DBFWriteDoubleAttribute(dbf, 8, 2, 600350);
+        shpLib.DBFClose(dbf);
+        Assert.True(lg.MakeOd_Pkt(P("op_loc.dbf"), P("od_pkt.shp"), 1));
+        Assert.Equal(new[] { "10", "20" }, Read("od_pkt.shp").Select(r => r["ID_ADRES"]));
+
+        Assert.True(lg.MakeOddz_Pol(P("o_podst.shp"), P("oddz_pol.shp"), 1));
+        dbf = shpLib.DBFOpen(P("oddz_pol.shp"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+        shpLib.DBFWriteStringAttribute(dbf, 1, 2, "01-23-1");
+        shpLib.DBFClose(dbf);
+        Assert.True(lg.MakeOd_Pkt_FromOddz(P("oddz_pol.shp"), P("od_pkt.shp")));
+        Assert.Equal(new[] { "10" }, Read("od_pkt.shp").Select(r => r["ID_ADRES"]));
+    }
+
     private string P(string name)
     {
         return Path.Combine(dir, name);
     }
 
     /// <summary>
-    /// wydz_reb.shp jak z kreatora W4 (CuttingDesignerWydzPol.createWydzReb): wydz_pol z polami planu.
+    /// wydz_reb.shp jak z kreatora wyboru drzewostanów (CuttingDesignerWydzPol.createWydzReb): wydz_pol z polami planu.
     /// </summary>
     private void WriteWydzReb(string[] status)
     {
