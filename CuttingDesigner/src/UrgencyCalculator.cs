@@ -107,16 +107,14 @@ namespace CuttingDesigner
                     // A single row with oblig -1 marks the whole block as -1 until the
                     // accumulators are reset.
                     if (oblig == -1) oblig_sum = -1;
-                    if (i == view.Count - 1)
-                    {
-                        if (w != 0)
-                            ra = a / w;
-                        else
-                            ra = 0;
-                        wydzBlDataTable.Rows.Add(nr_bl_temp, ra, urgency, oblig_sum);
-                    }
                     
                 }            
+                // The last block has no key change after it, so it is added once the loop ends.
+                if (w != 0)
+                    ra = a / w;
+                else
+                    ra = 0;
+                wydzBlDataTable.Rows.Add(nr_bl_temp, ra, urgency, oblig_sum);
             }
         }
 
