@@ -131,7 +131,7 @@ namespace TalvaVo.MapLegend.Control
 			switch (symbol.Style)
 			{
 				case FillSymbolType.BDIAGONAL:
-					hatchStyle = System.Drawing.Drawing2D.HatchStyle.Cross;
+					hatchStyle = System.Drawing.Drawing2D.HatchStyle.LightDownwardDiagonal;
 					break;
 				case FillSymbolType.BLACK:
 					hatchStyle = System.Drawing.Drawing2D.HatchStyle.Percent70;
@@ -163,7 +163,7 @@ namespace TalvaVo.MapLegend.Control
 					singleBrush = new SolidBrush(transparencyColorVar);
 					break;
 				case FillSymbolType.CROSS:
-					hatchStyle = System.Drawing.Drawing2D.HatchStyle.LightDownwardDiagonal;
+					hatchStyle = System.Drawing.Drawing2D.HatchStyle.Cross;
 					break;
 				case FillSymbolType.VERTICAL:
 					hatchStyle = System.Drawing.Drawing2D.HatchStyle.Vertical;
@@ -223,10 +223,10 @@ namespace TalvaVo.MapLegend.Control
 			switch (symbol.Style)
 			{
 				case LineSymbolType.DASHDOT:
-					pen.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDotDot;
+					pen.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDot;
 					break;
 				case LineSymbolType.INSIDEFRAME:
-					pen.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDot;
+					pen.DashStyle = System.Drawing.Drawing2D.DashStyle.DashDotDot;
 					break;
 				case LineSymbolType.DASH:
 					pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;

@@ -150,6 +150,31 @@ public class MapControlsTests : IDisposable
     }
 
     [Fact]
+    public void LegendSymbolImagesDrawTheChosenHatchAndDashStyles()
+    {
+        // Obrazki symboli legendy w komórce 32x32 na białym tle: ukośne wypełnienie nie ma poziomych linii
+        // kratki, kratka je ma; linia kreska-kropka to zygzak (0,16)-(16,8)-(16,24)-(32,16) piórem DashDot.
+        SymbolImageGenerator generator = new SymbolImageGenerator(32, 32, Color.White);
+        Func<short, bool> hatchHasFullRow = style =>
+        {
+            Bitmap fill = (Bitmap)generator.GenerateImage(new FillSymbol { Style = style, Color = Color.Black, Outline = false });
+            return Enumerable.Range(5, 22).Any(y => Enumerable.Range(5, 22).All(x => fill.GetPixel(x, y).ToArgb() == Color.Black.ToArgb()));
+        };
+        Assert.False(hatchHasFullRow(FillSymbolType.BDIAGONAL));
+        Assert.True(hatchHasFullRow(FillSymbolType.CROSS));
+
+        Bitmap line = (Bitmap)generator.GenerateImage(new LineSymbol { Style = LineSymbolType.DASHDOT, Color = Color.Black });
+        Bitmap expected = new Bitmap(32, 32, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
+        using (Graphics g = Graphics.FromImage(expected))
+        using (Pen pen = new Pen(Color.Black, 1) { DashStyle = System.Drawing.Drawing2D.DashStyle.DashDot })
+        {
+            g.Clear(Color.White);
+            g.DrawLines(pen, new[] { new Point(0, 16), new Point(16, 8), new Point(16, 24), new Point(32, 16) });
+        }
+        Assert.All(Enumerable.Range(0, 32 * 32), i => Assert.Equal(expected.GetPixel(i % 32, i / 32), line.GetPixel(i % 32, i / 32)));
+    }
+
+    [Fact]
     public void MoveToolSecondDragMovesShapeOnlyByItsOwnOffset()
     {
         // Narzędzie przesuwania zaznaczonego kształtu: dwa przeciągnięcia (20 i 10 pikseli w prawo), każde zapisane.
