@@ -18,12 +18,12 @@ namespace CuttingDesigner
             pasZrebDataTable = new DataTable();
             pasZrebDataTable.Columns.Add("arodes_int_num");
             pasZrebDataTable.Columns.Add("adress_forest");
-            pasZrebDataTable.Columns.Add("nr_obr");
-            pasZrebDataTable.Columns.Add("nr_ost");
-            pasZrebDataTable.Columns.Add("nr_bl");
-            pasZrebDataTable.Columns.Add("r");
-            pasZrebDataTable.Columns.Add("pow");
-            pasZrebDataTable.Columns.Add("oblig");
+            pasZrebDataTable.Columns.Add("nr_obr", typeof(int));
+            pasZrebDataTable.Columns.Add("nr_ost", typeof(int));
+            pasZrebDataTable.Columns.Add("nr_bl", typeof(int));
+            pasZrebDataTable.Columns.Add("r", typeof(double));
+            pasZrebDataTable.Columns.Add("pow", typeof(double));
+            pasZrebDataTable.Columns.Add("oblig", typeof(int));
             pasZrebDataTable.Columns.Add("nr_dz");
             pasZrebDataTable.Columns.Add("zapas");
             pasZrebDataTable.Columns.Add("error");
